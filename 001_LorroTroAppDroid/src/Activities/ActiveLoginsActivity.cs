@@ -1,0 +1,22 @@
+using Android.App;
+using Android.Runtime;
+using Android.Support.V7.Widget;
+using Android.Views;
+using LorroTro.App.Core.ViewModels;
+using LorroTro.App.Droid.Attributes;
+using LorroTro.App.Droid.Base;
+using LorroTro.App.Droid.Helper;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+
+namespace LorroTro.App.Droid.Activities
+{
+    /// <summary>
+    /// A plain list screen of active logins, built on ListActivity.
+    /// </summary>
+    [MvxActivityPresentation]
+    [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492906)]
+    public class ActiveLoginsActivity : ListActivity<ActiveLoginsViewModel, LinearLayoutManager>
+    {
+    }
+}

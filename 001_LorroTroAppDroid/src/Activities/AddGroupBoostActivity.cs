@@ -1,0 +1,22 @@
+using Android.App;
+using Android.Runtime;
+using Android.Views;
+using LorroTro.App.Core.ViewModels;
+using LorroTro.App.Data.Entities;
+using LorroTro.App.Droid.Attributes;
+using LorroTro.App.Droid.Helper;
+using MvvmCross.Platforms.Android;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+
+namespace LorroTro.App.Droid.Activities
+{
+    /// <summary>
+    /// A boost setup for a group, using the same menu resource as the device boost screen.
+    /// </summary>
+    [MvxActivityPresentation]
+    [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492898, MenuResourceId = 2131558400)]
+    public class AddGroupBoostActivity : ConfigureBoostActivity<AddGroupBoostViewModel, GroupEntity>
+    {
+    }
+}

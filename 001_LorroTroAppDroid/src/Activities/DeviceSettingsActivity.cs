@@ -1,0 +1,20 @@
+using Android.App;
+using Android.Support.V7.Widget;
+using Android.Views;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using LorroTro.App.Core.ViewModels;
+using LorroTro.App.Droid.Attributes;
+using LorroTro.App.Droid.Base;
+
+namespace LorroTro.App.Droid.Activities
+{
+    /// <summary>
+    /// Device settings reuse the shared settings list layout and add no behaviour of their own.
+    /// </summary>
+    [MvxActivityPresentation]
+    [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
+    [ActivityLayout(LayoutResourceId = Resource.Layout.activity_settings_list, EnableBackButton = true)]
+    public class DeviceSettingsActivity : ListActivity<DeviceSettingsViewModel, LinearLayoutManager>
+    {
+    }
+}

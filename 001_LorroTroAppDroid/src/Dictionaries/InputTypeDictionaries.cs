@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using LorroTro.App.Core.Schema;
+using TextInputTypes = Android.Text.InputTypes;
+
+namespace LorroTro.App.Droid.Dictionaries
+{
+    /// <summary>
+    /// Maps app input kinds to Android keyboard flags. Each entry combines one class flag with
+    /// optional variation or flag bits.
+    /// </summary>
+    public static class InputTypeDictionaries
+    {
+        /*
+         * Input Types
+         */
+        public static Dictionary<InputType, TextInputTypes> InputTypes { get; } = new Dictionary<InputType, TextInputTypes>()
+        {
+            { InputType.Basic, TextInputTypes.ClassText },
+            { InputType.Email, TextInputTypes.ClassText | TextInputTypes.TextVariationEmailAddress },
+            { InputType.Username, TextInputTypes.ClassText | TextInputTypes.TextFlagCapWords },
+            { InputType.VerificationCode, TextInputTypes.ClassNumber },
+            { InputType.ResetCode, TextInputTypes.ClassNumber | TextInputTypes.NumberFlagDecimal },
+            { InputType.PhoneNumber, TextInputTypes.ClassPhone },
+            { InputType.Url, TextInputTypes.ClassText | TextInputTypes.TextVariationUri },
+        };
+    }
+}

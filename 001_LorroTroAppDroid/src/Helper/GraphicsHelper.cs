@@ -1,0 +1,17 @@
+using Android.App;
+using Android.Graphics;
+
+namespace LorroTro.App.Droid.Helper
+{
+    public class GraphicsHelper
+    {
+        #region - - - - - - Properties - - - - - -
+
+        /// <summary>
+        /// Read from the DroidCore.StyleID theme on every access, so it follows theme changes.
+        /// </summary>
+        public static Color AccentingColor => Application.Context.ObtainStyledAttributes(DroidCore.StyleID, Resource.Styleable.AppTheme).GetColor(Resource.Styleable.AppTheme_colorAccent, Resource.Color.colorAccent);
+
+        #endregion
+    }
+}

@@ -1,0 +1,8 @@
+namespace LorroTro.App.Droid.Schema
+{
+    public enum SwitchConstruct
+    {
+        Thumb,
+        Track
+    }
+}
