@@ -13,7 +13,7 @@ namespace LorroTro.App.Extended.DeviceFramework
         public static CharacteristicType TypeCodeFromValue(Object value)
         {
             // Only exact boxed bool, int and double are recognised; a long, float, decimal or
-            // string falls through to None.
+            // string falls through to String.
             if (value is bool)
             {
                 return CharacteristicType.Boolean;
@@ -24,10 +24,10 @@ namespace LorroTro.App.Extended.DeviceFramework
             }
             else if (value is double)
             {
-                return CharacteristicType.Float;
+                return CharacteristicType.Double;
             }
             // Null also ends here, because a type test on null is false.
-            return CharacteristicType.None;
+            return CharacteristicType.String;
         }
 
         public Characteristic(Service service) : base(service)

@@ -263,6 +263,17 @@ namespace LorroTro.DeviceFramework
         }
 
         /// <summary>
+        /// Converts a string value to a value of type <typeparamref name="T"/> using the specified type.
+        /// </summary>
+        /// <param name="value">The value to convert.</param>
+        /// <param name="type">The type of value to convert to.</param>
+        /// <returns>A typed value.</returns>
+        public static T RawValueToValue<T>(string value, CharacteristicType type)
+        {
+            return (T) Convert.ChangeType(RawValueToValue(value, type), typeof(T));
+        }
+
+        /// <summary>
         /// Converts a string value to a value using the specified type.
         /// </summary>
         /// <param name="value">The value to convert.</param>
