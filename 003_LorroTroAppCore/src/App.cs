@@ -1,5 +1,4 @@
 using MvvmCross;
-using MvvmCross.Base;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using System;

@@ -1,5 +1,4 @@
 using MvvmCross.Commands;
-using MvvmCross.Localization;
 using System;
 using System.Threading.Tasks;
 using LorroTro.App.Core.Properties;
