@@ -13,12 +13,12 @@ namespace LorroTro.App.Core.Dictionaries
       //---------------------------------------------------------------------------------------------------
       public static Dictionary<Color, string> Titles { get; } = new Dictionary<Color, string>
       {
-         {Color.blue, Resources.ColorBlue},
-         {Color.green, Resources.ColorGreen},
-         {Color.red, Resources.ColorRed},
-         {Color.purple, Resources.ColorPurple},
-         {Color.orange, Resources.ColorOrange},
-         {Color.pink, Resources.ColorPink}
+         {Color.Blue, Resources.ColorBlue},
+         {Color.Green, Resources.ColorGreen},
+         {Color.Red, Resources.ColorRed},
+         {Color.Purple, Resources.ColorPurple},
+         {Color.Orange, Resources.ColorOrange},
+         {Color.Pink, Resources.ColorPink}
       };
       //---------------------------------------------------------------------------------------------------
       #endregion

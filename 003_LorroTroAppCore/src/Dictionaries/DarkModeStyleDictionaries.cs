@@ -11,9 +11,9 @@ namespace LorroTro.App.Core.Dictionaries
    {
       public static Dictionary<DarkModeStyle, string> Titles { get; } = new Dictionary<DarkModeStyle, string>
       {
-         { DarkModeStyle.light, Resources.TitleLightMode },
-         { DarkModeStyle.dark, Resources.TitleDarkMode },
-         { DarkModeStyle.system, Resources.TitleFollowSystemMode }
+         { DarkModeStyle.Light, Resources.TitleLightMode },
+         { DarkModeStyle.Dark, Resources.TitleDarkMode },
+         { DarkModeStyle.Auto, Resources.TitleFollowSystemMode }
       };
    }
 }

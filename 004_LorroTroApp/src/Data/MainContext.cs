@@ -64,7 +64,7 @@ namespace LorroTro.App.Data
 
             switch (DataCore.RuntimePlatform)
             {
-                case RuntimePlatform.Droid:
+                case RuntimePlatform.Android:
                     {
                         path = Path.Combine(
                             Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
@@ -91,11 +91,14 @@ namespace LorroTro.App.Data
 
                 default:
                     {
-                        // Thrown for any platform value other than Droid and iOS, including an
+                        // Thrown for any platform value other than Android and iOS, including an
                         // unset value.
                         throw new ArgumentException("DataCore.RuntimePlatform has not been configured.");
                     }
             }
+
+            if (DataCore.DatabaseFolder != null)
+                path = Path.Combine(DataCore.DatabaseFolder, fileName);
 
             optionsBuilder.UseSqlite($"Filename={path}");
         }
