@@ -11,6 +11,11 @@ namespace LorroTro.DeviceSdk.Onboarding
     /// </summary>
     public class OnboardClient
     {
+        /// <summary>
+        /// Gets or sets the addresses that the scans given only a duration send to
+        /// </summary>
+        public System.Net.IPAddress[] DefaultAddresses { get; set; } = { System.Net.IPAddress.Parse("192.168.1.1"), System.Net.IPAddress.Broadcast };
+
         public async Task<IScannedDevice[]> ScanAsync(Scanner scanner, TimeSpan duration, CancellationToken cancellationToken = default, params DeviceState[] states)
         {
             await scanner.ScanAsync(duration, cancellationToken);
@@ -39,7 +44,7 @@ namespace LorroTro.DeviceSdk.Onboarding
         public Task<IScannedDevice[]> ScanAsync(TimeSpan duration, CancellationToken cancellationToken = default)
         {
             ScannerConfiguration config = new ScannerConfiguration();
-            config.Addresses = new[] { System.Net.IPAddress.Parse("192.168.1.1"), System.Net.IPAddress.Broadcast };
+            config.Addresses = DefaultAddresses;
 
             return ScanAsync(new Scanner(config), duration, cancellationToken);
         }
@@ -47,7 +52,7 @@ namespace LorroTro.DeviceSdk.Onboarding
         public Task<IScannedDevice[]> ScanAsync(TimeSpan duration, CancellationToken cancellationToken = default, params DeviceState[] states)
         {
             ScannerConfiguration config = new ScannerConfiguration();
-            config.Addresses = new[] { System.Net.IPAddress.Parse("192.168.1.1"), System.Net.IPAddress.Broadcast };
+            config.Addresses = DefaultAddresses;
 
             return ScanAsync(new Scanner(config), duration, cancellationToken, states);
         }
