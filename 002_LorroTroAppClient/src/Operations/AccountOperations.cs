@@ -280,17 +280,17 @@ namespace LorroTro.App.Client.Operations
                     // Every cached user, device and group row is removed, not just the signed-in
                     // user's. These statements run immediately; the SaveChangesAsync below has no
                     // tracked changes to commit.
-                    table.Database.ExecuteSqlCommand("delete from wp_user");
-                    table.Database.ExecuteSqlCommand("delete from wp_user_settings");
+                    table.Database.ExecuteSqlRaw("delete from wp_user");
+                    table.Database.ExecuteSqlRaw("delete from wp_user_settings");
 
-                    table.Database.ExecuteSqlCommand("delete from wp_device");
-                    table.Database.ExecuteSqlCommand("delete from wp_device_service");
-                    table.Database.ExecuteSqlCommand("delete from wp_device_service_characteristic");
-                    table.Database.ExecuteSqlCommand("delete from wp_device_settings");
+                    table.Database.ExecuteSqlRaw("delete from wp_device");
+                    table.Database.ExecuteSqlRaw("delete from wp_device_service");
+                    table.Database.ExecuteSqlRaw("delete from wp_device_service_characteristic");
+                    table.Database.ExecuteSqlRaw("delete from wp_device_settings");
 
-                    table.Database.ExecuteSqlCommand("delete from wp_group");
-                    table.Database.ExecuteSqlCommand("delete from wp_group_item");
-                    table.Database.ExecuteSqlCommand("delete from wp_group_settings");
+                    table.Database.ExecuteSqlRaw("delete from wp_group");
+                    table.Database.ExecuteSqlRaw("delete from wp_group_item");
+                    table.Database.ExecuteSqlRaw("delete from wp_group_settings");
 
                     await table.SaveChangesAsync().ConfigureAwait(false);
                 }

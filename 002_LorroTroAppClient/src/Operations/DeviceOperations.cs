@@ -290,15 +290,15 @@ namespace LorroTro.App.Client.Operations
                 // pass detached copies. The nested services, characteristics and group items are
                 // found through the passed device's own Services and Characteristics, so only
                 // children still listed on that object are marked Deleted.
-                foreach (var device in context.Devices.Where(d => devices.Any(de => de.UUID == d.UUID)))
+                foreach (var device in context.Devices.Where(d => devices.Select(de => de.UUID).Contains(d.UUID)))
                 {
                     context.Entry(device).State = Microsoft.EntityFrameworkCore.EntityState.Deleted;
 
-                    foreach (var service in context.DeviceServices.Where(d => device.Services.Any(s => s.UUID == d.UUID)))
+                    foreach (var service in context.DeviceServices.Where(d => device.Services.Select(s => s.UUID).Contains(d.UUID)))
                     {
                         context.Entry(service).State = Microsoft.EntityFrameworkCore.EntityState.Deleted;
 
-                        foreach (var characteristic in context.DeviceServiceCharacteristics.Where(d => service.Characteristics.Any(c => c.UUID == d.UUID)))
+                        foreach (var characteristic in context.DeviceServiceCharacteristics.Where(d => service.Characteristics.Select(c => c.UUID).Contains(d.UUID)))
                         {
                             context.Entry(characteristic).State = Microsoft.EntityFrameworkCore.EntityState.Deleted;
 

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using LorroTro.Api.Entities;
 using LorroTro.App.Data.Entities;
-using LorroTro.App.Extended.DeviceFramework.Interfaces;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 
 namespace LorroTro.App.Client.Operations
 {

@@ -29,7 +29,7 @@ namespace LorroTro.App.Client.Operations
 
         /// <summary>
         /// Returns 0 to 100: up to 60 for length, plus up to 10 each for lowercase, uppercase,
-        /// digits and other characters. "Abc12!" scores 36 + 5 + 5 + 10 + 5 = 61. A null password
+        /// digits and other characters. "Abc12!" scores 36 + 10 + 5 + 10 + 5 = 66. A null password
         /// throws.
         /// </summary>
         public int CalculatePasswordSecurityScore(string pasword)
@@ -45,7 +45,7 @@ namespace LorroTro.App.Client.Operations
             score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[0-9]", "").Length) * 5;
             // Counts characters outside letters and digits, including spaces and non-ASCII
             // letters.
-            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[a-zA-Z0-9]", "").Length) * 5;
+            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[^a-zA-Z0-9]", "").Length) * 5;
 
             return score;
         }
@@ -185,7 +185,7 @@ namespace LorroTro.App.Client.Operations
         /// Requires AppClient.ActiveUser to be set; keeps the local entity's identity and other
         /// fields unchanged.
         /// </summary>
-        private void UpdateLocalUser(UserEntity user)
+        private void UpdateLocalUser(UserInfoEntity user)
         {
             AppClient.ActiveUser.EmailAddress = user.EmailAddress;
             AppClient.ActiveUser.FamilyName = user.FamilyName;

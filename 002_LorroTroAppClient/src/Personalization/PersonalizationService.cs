@@ -91,7 +91,7 @@ namespace LorroTro.App.Client.Personalization
             {
                 binaryStream = await webClient.DownloadDataTaskAsync(uri);
             }
-            using (Image<SixLabors.ImageSharp.PixelFormats.Rgba32> image = Image.Load(binaryStream))
+            using (Image<SixLabors.ImageSharp.PixelFormats.Rgba32> image = Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(binaryStream))
             {
                 var maxLength = Math.Max(image.Width, image.Height);
                 // Images up to 1080 pixels on the longest side are returned as the downloaded

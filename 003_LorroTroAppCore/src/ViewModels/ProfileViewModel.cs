@@ -214,11 +214,8 @@ namespace LorroTro.App.Core.ViewModels
         private async void SwipeRefresh_Refresh()
         {
             IsRefreshing = true;
-            // The user record is fetched first, then opt-in status, then friends, one after
-            // another; IsRefreshing stays true until all three finish.
-            await GetMeAsync().ConfigureAwait(false);
-            await AppCore.RunTaskAsync(AppClient.Users.CheckOptInStatusAsync).ConfigureAwait(false);
-            await AppCore.RunTaskAsync(AppClient.Users.GetMyFriendsAsync).ConfigureAwait(false);
+            // IsRefreshing stays true until the user record is fetched.
+            await AppCore.RunTaskAsync(AppClient.Users.GetCurrentUserAsync).ConfigureAwait(false);
             IsRefreshing = false;
         }
 
@@ -234,7 +231,7 @@ namespace LorroTro.App.Core.ViewModels
             // Navigation to sign-in happens whatever the logout result, because the result of
             // RunTaskAsync is not checked.
             await AppCore.RunTaskAsync(AppClient.Accounts.LogoutAsync).ConfigureAwait(false);
-            NavigationService.Navigate<SignInViewModel>();
+            NavigationService.Navigate<LoginViewModel>();
             MessagingService.HideLoading();
         }
 
@@ -262,8 +259,7 @@ namespace LorroTro.App.Core.ViewModels
         public override async void ViewAppearing()
         {
             base.ViewAppearing();
-            await GetMeAsync().ConfigureAwait(false);
-            await AppCore.RunTaskAsync(AppClient.Users.GetMyFriendsAsync).ConfigureAwait(false);
+            await AppCore.RunTaskAsync(AppClient.Users.GetCurrentUserAsync).ConfigureAwait(false);
         }
 
         /// <summary>
