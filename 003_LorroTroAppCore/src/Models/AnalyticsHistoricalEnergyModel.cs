@@ -8,7 +8,6 @@ using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Dictionaries;
 using LorroTro.App.Core.Interactions;
 using LorroTro.App.Core.Properties;
-using LorroTro.App.Core.Settings;
 using LorroTro.App.Data.Entities;
 using LorroTro.App.Data.Schema;
 using LorroTro.DeviceFramework;

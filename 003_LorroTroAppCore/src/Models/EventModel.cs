@@ -7,6 +7,7 @@ using LorroTro.App.Core.Dictionaries;
 using LorroTro.App.Core.Properties;
 using LorroTro.App.Core.Schema;
 using LorroTro.App.Data.Entities;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 using LorroTro.Api.Entities;
 using LorroTro.DeviceFramework;
 using LorroTro.EventFramework.Entities;

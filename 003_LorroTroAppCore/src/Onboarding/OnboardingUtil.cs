@@ -5,9 +5,13 @@ namespace LorroTro.App.Core.Onboarding
 {
 	public static class OnboardingUtil
 	{
-		public static readonly IPAddress IP_192_168_1_1 = IPAddress.Parse("192.168.1.1");
-		public static readonly IPAddress IP_192_168_1_100 = IPAddress.Parse("192.168.1.100");
-		public static readonly IPAddress IP_192_168_4_1 = IPAddress.Parse("192.168.4.1");
+		/// <summary>
+		/// Device addresses the onboarding scans; settable so a host or test can point them at loopback.
+		/// </summary>
+		public static IPAddress IP_192_168_1_1 = IPAddress.Parse("192.168.1.1");
+		public static IPAddress IP_192_168_1_100 = IPAddress.Parse("192.168.1.100");
+		public static IPAddress IP_192_168_4_1 = IPAddress.Parse("192.168.4.1");
+		public static IPAddress Broadcast = IPAddress.Broadcast;
 
 		public const string GlassCloudIP = "203.0.113.2";
 		public const int GlassCloudPort = 50001;

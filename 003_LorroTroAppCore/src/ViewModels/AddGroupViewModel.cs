@@ -10,6 +10,7 @@ using LorroTro.App.Core.Properties;
 using LorroTro.Api.Entities;
 using LorroTro.DeviceFramework;
 using LorroTro.App.Data.Entities;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 
 namespace LorroTro.App.Core.ViewModels
 {

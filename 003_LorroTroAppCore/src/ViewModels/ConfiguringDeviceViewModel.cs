@@ -305,7 +305,7 @@ namespace LorroTro.App.Core.ViewModels
             // Check which device we are trying to onboard as there are some small differences in the process for each
             bool isCompatible = OnboardingUtil.HomeSSID.Match(this.DeviceWifiInfo.SSID).Success
                 || OnboardingUtil.LaundryLifeSSID.Match(this.DeviceWifiInfo.SSID).Success
-                || OnboardingUtil.BSHPoCSSID.Match(this.DeviceWifiInfo.SSID).Success;
+                || OnboardingUtil.DORRAVELPoCSSID.Match(this.DeviceWifiInfo.SSID).Success;
 
             bool isGlass = OnboardingUtil.GlassSSID.Match(this.DeviceWifiInfo.SSID).Success;
 
@@ -833,7 +833,7 @@ namespace LorroTro.App.Core.ViewModels
                 {
                     SSID = this.UserWifiInfo.SSID,
                     Password = this.UserWifiInfo.Password,
-                    EncryptionMode = string.IsNullOrWhiteSpace(this.UserWifiInfo.Password) ? WifiEncryptionMode.None : WifiEncryptionMode.WpaWpa2Psk,
+                    EncryptionMode = string.IsNullOrWhiteSpace(this.UserWifiInfo.Password) ? WifiEncryptionMode.Open : WifiEncryptionMode.WPA,
                 },
             };
 
@@ -855,7 +855,7 @@ namespace LorroTro.App.Core.ViewModels
                         || formattedMacAddress.StartsWith("54E4"))
                     {
                         // Some devices do not work well with the scanner, we can create a virtual device which the configurator can use
-                        this._scannedDevice = ScannedLegacyDevice.CreateVirtualDevice(DeviceType.APBoard, PhysicalAddress.Parse(formattedMacAddress), new IPEndPoint(OnboardingUtil.IP_192_168_1_100, 50000));
+                        this._scannedDevice = ScannedLegacyDevice.CreateVirtualDevice(DeviceType.Legacy1, PhysicalAddress.Parse(formattedMacAddress), new IPEndPoint(OnboardingUtil.IP_192_168_1_100, 50000));
                     }
                     else
                     {
@@ -933,7 +933,7 @@ namespace LorroTro.App.Core.ViewModels
             {
                 Addresses = new[]
                 {
-                    IPAddress.Broadcast,
+                    OnboardingUtil.Broadcast,
                 },
                 FilterMacAddress = this._scannedDevice.MacAddress,
                 Scanners = new IDeviceScanner[]
@@ -1051,13 +1051,13 @@ namespace LorroTro.App.Core.ViewModels
             // guard, so a null device surfaces as an unknown error.
             switch (this._scannedDevice.Type)
             {
-                case DeviceType.WifiPower:
+                case DeviceType.Mini:
                     labelType = "MINI";
                     break;
-                case DeviceType.WifiPowerStrip:
+                case DeviceType.Power:
                     labelType = "POWER";
                     break;
-                case DeviceType.LorroTroDev:
+                case DeviceType.Glass:
                     labelType = "GLASS";
                     break;
                 default:

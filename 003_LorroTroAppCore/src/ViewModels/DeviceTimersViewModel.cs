@@ -7,6 +7,7 @@ using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Interfaces;
 using LorroTro.App.Core.Models;
 using LorroTro.App.Data.Entities;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 using LorroTro.App.Data.Schema;
 using LorroTro.DeviceFramework;
 

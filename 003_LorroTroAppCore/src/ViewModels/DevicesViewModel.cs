@@ -11,6 +11,7 @@ using LorroTro.App.Core.Models;
 using LorroTro.App.Core.Properties;
 using LorroTro.App.Core.ViewModels.AndroidOnboarding;
 using LorroTro.App.Core.ViewModels.iOSOnboarding;
+using NewDeviceViewModel = LorroTro.App.Core.ViewModels.AndroidOnboarding.NewDeviceViewModel;
 using LorroTro.App.Data;
 using LorroTro.App.Data.Entities;
 
@@ -27,10 +28,10 @@ namespace LorroTro.App.Core.ViewModels {
 			// Platforms other than Android and iOS do nothing when adding a device.
 			void navigateToNewDevice() {
 				switch (DataCore.RuntimePlatform) {
-					case Data.Schema.RuntimePlatform.Android:
+					case LorroTro.App.Data.Schema.RuntimePlatform.Android:
 						OnDroidAddDeviceClicked();
 						break;
-					case Data.Schema.RuntimePlatform.iOS:
+					case LorroTro.App.Data.Schema.RuntimePlatform.iOS:
 						OniOSAddDeviceClicked();
 						break;
 				}

@@ -5,6 +5,7 @@ using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Models;
 using LorroTro.App.Core.Properties;
 using LorroTro.App.Data.Entities;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 using LorroTro.App.Core.Interfaces;
 using LorroTro.Api;
 using LorroTro.Api.Entities;

@@ -7,15 +7,14 @@ using LorroTro.DeviceFramework;
 using LorroTro.EventFramework.Entities;
 using LorroTro.Api.Entities;
 using LorroTro.App.Data.Entities;
+using DeviceEntity = LorroTro.App.Data.Entities.DeviceEntity;
 using LorroTro.App.Data.Schema;
-using MvvmCross.IoC;
 using LorroTro.Api;
 using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Interactions;
 using LorroTro.App.Core.Interfaces;
 using LorroTro.App.Core.Models;
 using LorroTro.App.Core.Schema;
-using LorroTro.App.Core.Utils;
 using LorroTro.App.Client;
 using LorroTro.App.Extended.EventClient;
 
@@ -122,7 +121,7 @@ namespace LorroTro.App.Core.ViewModels
                     };
                     NavigationService.Navigate<AddDeviceBoostViewModel, ConfigureBoostViewModel<DeviceEntity>.NavigationParams>(navParams);
                 }
-                else if (itemData == this.EnergyFeatureID)
+                else if (itemData == EnergyFeatureID)
                 {
                     var service = Entity.Services.FirstOrDefault(s => s.TypeUUID == DeviceFramework.Service.Metering);
                     var analyticsItems = new AnalyticsItemModel[]
@@ -137,7 +136,7 @@ namespace LorroTro.App.Core.ViewModels
                     };
                     NavigationService.Navigate<DeviceEnergyViewModel, DeviceEnergyViewModel.NavigationParams>(navParams);
                 }
-                else if (itemData == this.HistoryFeatureID)
+                else if (itemData == HistoryFeatureID)
                 {
                     var navParams = new HistoryViewModel.NavigationParams
                     {
@@ -145,7 +144,7 @@ namespace LorroTro.App.Core.ViewModels
                     };
                     NavigationService.Navigate<HistoryViewModel, HistoryViewModel.NavigationParams>(navParams);
                 }
-                else if (itemData == this.SupportFeatureID)
+                else if (itemData == SupportFeatureID)
                 {
                     var navParams = new DeviceSupportViewModel.NavigationParams
                     {
@@ -153,7 +152,7 @@ namespace LorroTro.App.Core.ViewModels
                     };
                     NavigationService.Navigate<DeviceSupportViewModel, DeviceSupportViewModel.NavigationParams>(navParams);
                 }
-                else if (itemData == this.TimersFeatureID)
+                else if (itemData == TimersFeatureID)
                 {
                     var navParams = new TimersViewModel<DeviceEntity>.NavigationParams
                     {
@@ -369,7 +368,7 @@ namespace LorroTro.App.Core.ViewModels
                 }
             }
 
-            if (!Features.Any(f => f.Data is string d && d.Equals(this.TimersFeatureID)))
+            if (!Features.Any(f => f.Data is string d && d.Equals(TimersFeatureID)))
             {
                 tempFeatures.Add(new FeatureModel
                 {
@@ -379,7 +378,7 @@ namespace LorroTro.App.Core.ViewModels
                 });
             }
 
-            if (!Features.Any(f => f.Data is string d && d.Equals(this.HistoryFeatureID)))
+            if (!Features.Any(f => f.Data is string d && d.Equals(HistoryFeatureID)))
             {
                 tempFeatures.Add(new FeatureModel
                 {
@@ -389,7 +388,7 @@ namespace LorroTro.App.Core.ViewModels
                 });
             }
 
-            if (!Features.Any(f => f.Data is string d && d.Equals(this.BoostFeatureID)))
+            if (!Features.Any(f => f.Data is string d && d.Equals(BoostFeatureID)))
             {
                 tempFeatures.Add(new FeatureModel
                 {
@@ -403,7 +402,7 @@ namespace LorroTro.App.Core.ViewModels
             // features added in one pass, whatever its localized name is.
             tempFeatures = tempFeatures.OrderBy(f => f.Name).ToList();
 
-            if (!Features.Any(f => f.Data is string d && d.Equals(this.SupportFeatureID)))
+            if (!Features.Any(f => f.Data is string d && d.Equals(SupportFeatureID)))
             {
                 tempFeatures.Add(new FeatureModel {
                     Data = SupportFeatureID,
