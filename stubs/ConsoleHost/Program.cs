@@ -18,6 +18,7 @@ namespace LorroTro.ConsoleHost
         set PATH VALUE        set a property (VALUE may be a list item, e.g. Services[1])
         run COMMAND [ITEM]    run a command, with a list item (N or LIST[N]) where it takes one
         pick [LIST] N         tap item N of a list (default Data)
+        scroll                scroll the list to its end (loads its next page)
         tab devices|groups|analytics   switch MainViewModel's tab
         back                  close the screen (the back key)
         wait [SECONDS]        wait for background work to settle (or SECONDS), then show
@@ -94,6 +95,9 @@ A dialog ([alert], [action sheet], [prompt], [picture]) takes the next line as i
                     break;
                 case "tab":
                     phone.SwitchTab(Array.IndexOf(Phone.Tabs, Arg(1)) is var index && index >= 0 ? index : throw new ArgumentException("no such tab"));
+                    break;
+                case "scroll":
+                    ((App.Core.Base.ListViewModel)Roots(top, phone).First()).LoadNextPage();
                     break;
                 case "back":
                     phone.Back();

@@ -547,7 +547,7 @@ namespace LorroTro.Api.Private
         private static readonly (string Title, string Article)[] AppTopics =
         {
             ("Getting started", "getting-started"), ("Account and sign-in", "account"), ("Wi-Fi and setup", "wifi-setup"),
-            ("Timers and boosts", "timers"), ("Energy monitoring", "energy"), ("Other", null)
+            ("Timers and boosts", "timers"), ("Energy monitoring", "energy"), ("Ideas and feedback", null)
         };
 
         private readonly PrivateApiClient _client;
@@ -575,6 +575,10 @@ namespace LorroTro.Api.Private
 
         internal static bool File(LorroTroCloud c, Session s, DeviceRecord device, SupportRequestEntity request)
         {
+            if (string.IsNullOrWhiteSpace(request.Comments))
+            {
+                throw Error("Please describe your question or problem.");
+            }
             var replyTo = string.IsNullOrWhiteSpace(request.Email) ? c.AccountOf(s).Profile.EmailAddress : request.Email.Trim();
             c.State.Tickets.Add(new SupportTicket { UUID = Guid.NewGuid(), User = s.User, Device = device?.Device.UUID, Created = c.UtcNow(), ReplyTo = replyTo, Request = Copy(request) });
             c.Mail(replyTo, $"We have received your {request.RequestType} about {request.Category}");

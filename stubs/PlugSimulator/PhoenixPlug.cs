@@ -1,6 +1,7 @@
 // Stand-in for smart-plug hardware: a Phoenix plug answering on UDP 8780.
 using System;
 using System.Net;
+using LorroTro.Api.Cloud;
 using LorroTro.DeviceSdk;
 using LorroTro.DeviceSdk.Networking;
 
@@ -63,6 +64,8 @@ namespace PlugSimulator
             {
                 Token = onboard.Token;
                 State = DeviceState.Cloud;
+                // The plug connects to the cloud with its token and becomes that account's device.
+                LorroTroCloud.Current.ClaimSetupToken(Token, MacAddress.ToString(), FirmwareVersion, Variant);
                 reply = new PhoenixCloudOnboardResponsePacket();
             }
             else
