@@ -281,9 +281,10 @@ namespace LorroTro.App.Core.Base
 		/// </summary>
 		public virtual void AdjustViewForTimer()
 		{
-			// Only the hour and minute of the stored timer are used, and seconds are reset to
-			// zero.
-			Time = new TimeSpan(Timer.DateTime.Hour, Timer.DateTime.Minute, 0);
+			// Only the local hour and minute of the stored (UTC) timer are used, and seconds are
+			// reset to zero.
+			var local = Timer.DateTime.ToLocalTime();
+			Time = new TimeSpan(local.Hour, local.Minute, 0);
 
 			// set action and repetitions
 			SelectedAction = Actions.FirstOrDefault(a => a.Data is bool b && b == Timer.Action);

@@ -88,7 +88,7 @@ namespace LorroTro.App.Core.Base
         /// </summary>
         private GenericListModel ToModel(TimerEntity timer)
         {
-            var description = timer.DateTime.ToString(AppCore.ActiveUser.Settings.UseTwentyFourHourView ? "HH:mm" : "h:mm tt") + ", " +
+            var description = timer.DateTime.ToLocalTime().ToString(AppCore.ActiveUser.Settings.UseTwentyFourHourView ? "HH:mm" : "h:mm tt") + ", " +
                 (timer.Action ? Resources.ActionSwitchOn : Resources.ActionSwitchOff);
 
             if (timer.Repeats != TimerRepetition.None)

@@ -116,17 +116,15 @@ namespace LorroTro.App.Core.ViewModels
                     }
                 case EnergyFeatureID:
                     {
-                        // Each array holds at most one service per group item: the first service
-                        // of the matching type on that item's device. Items whose device lacks the
-                        // type are skipped, so the arrays can be empty or shorter than Items.
+                        // Metering: the first metering service of each item's device, once per
+                        // device. Outlets and switches: the items' own services. Any array can be
+                        // empty.
                         DeviceServiceEntity[] outletServicesWithMetering = Entity.Items.Where(i => i.Device.Services.Any(s => s.TypeUUID == Service.Metering))
-                            .Select(s => s.Device.Services.FirstOrDefault(se => se.TypeUUID == Service.Metering)).ToArray();
+                            .Select(s => s.Device.Services.FirstOrDefault(se => se.TypeUUID == Service.Metering)).Distinct().ToArray();
 
-                        DeviceServiceEntity[] outletServices = Entity.Items.Where(i => i.Device.Services.Any(s => s.TypeUUID == Service.Outlet))
-                            .Select(s => s.Device.Services.FirstOrDefault(se => se.TypeUUID == Service.Outlet)).ToArray();
+                        DeviceServiceEntity[] outletServices = Entity.Items.Where(i => i.Service.TypeUUID == Service.Outlet).Select(i => i.Service).ToArray();
 
-                        DeviceServiceEntity[] switchServices = Entity.Items.Where(i => i.Device.Services.Any(s => s.TypeUUID == Service.Switch))
-                            .Select(s => s.Device.Services.FirstOrDefault(se => se.TypeUUID == Service.Switch)).ToArray();
+                        DeviceServiceEntity[] switchServices = Entity.Items.Where(i => i.Service.TypeUUID == Service.Switch).Select(i => i.Service).ToArray();
 
                         List<AnalyticsItemModel> analyticsItems = new List<AnalyticsItemModel>();
 
@@ -321,7 +319,7 @@ namespace LorroTro.App.Core.ViewModels
                 {
                     toBeAdded.Add(new EnergyFeatureModel(Entity.Items.Where(i => i.Device.Services.Any(s =>
                         s.TypeUUID == Service.Metering)).Select(s => s.Device.Services.FirstOrDefault(se =>
-                        se.TypeUUID == Service.Metering)).ToArray())
+                        se.TypeUUID == Service.Metering)).Distinct().ToArray())
                     {
                         Data = EnergyFeatureID,
                         Name = Resources.TitleEnergy,
