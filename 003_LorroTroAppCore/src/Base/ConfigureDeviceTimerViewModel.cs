@@ -54,17 +54,18 @@ namespace LorroTro.App.Core.Base
 		// Public Methods
 		public override void Prepare(NavigationParams parameter)
 		{
-			base.Prepare(parameter);
-			
-			// Add all services for this device that are either a Switch or Outlet
+			// Add all services for this device that are either a Switch or Outlet, before the
+			// base sets Timer, whose AdjustViewForTimer preselects one of them
 			Services.AddRange(
-				Entity.Services.Where(se => se.TypeUUID == Service.Outlet || se.TypeUUID == Service.Switch)
+				parameter.Entity.Services.Where(se => se.TypeUUID == Service.Outlet || se.TypeUUID == Service.Switch)
 					.Select(se => new SpinnerModel
 					{
 						Data = se,
 						Text = se.Caption
 					})
 			);
+
+			base.Prepare(parameter);
 		}
 	}
 }
