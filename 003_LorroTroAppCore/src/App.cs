@@ -74,9 +74,9 @@ namespace LorroTro.App.Core
                 // through to the unknown-error text.
                 errorMessage = apiException.Errors[0]?.Message ?? errorMessage;
             }
-            else if (exception is NotSupportedException notSupportedException &&
-                     !string.IsNullOrWhiteSpace(notSupportedException.Message) &&
-                     notSupportedException.Message.StartsWith("image cannot be loaded", StringComparison.CurrentCultureIgnoreCase))
+            else if ((exception is NotSupportedException || exception is SixLabors.ImageSharp.UnknownImageFormatException) &&
+                     !string.IsNullOrWhiteSpace(exception.Message) &&
+                     exception.Message.StartsWith("image cannot be loaded", StringComparison.CurrentCultureIgnoreCase))
             {
                 errorMessage = Resources.ErrorInvalidImage;
             }
