@@ -83,6 +83,9 @@ A dialog ([alert], [action sheet], [prompt], [picture]) takes the next line as i
                     Set(top, phone, Arg(1), Arg(2) ?? string.Empty);
                     break;
                 case "run":
+                    // A screen of steps shows its Next button disabled until the steps' criteria are met.
+                    if (Arg(1) == "NextButtonClickCommand" && top is App.Core.Base.PendingCriteriaViewModel { CriteriaMet: false })
+                        throw new ArgumentException("the Next button is disabled (CriteriaMet = False)");
                     var command = (ICommand)Find(top, phone, Arg(1));
                     command.Execute(Arg(2) == null ? null : TryFind(top, phone, Item(top, phone, Arg(2))) ?? Arg(2));
                     break;

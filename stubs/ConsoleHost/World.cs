@@ -60,6 +60,9 @@ namespace LorroTro.ConsoleHost
                 // Another phone on this machine may hold an address already: the next free one is taken.
                 for (var n = 10 + _plugs.Count; plug == null; n++)
                 {
+                    // A plug's MAC follows its address: one the cloud has registered belongs to an onboarded plug.
+                    if (LorroTroCloud.Current.HasDevice($"02007F0000{n:X2}"))
+                        continue;
                     address = new IPAddress(new byte[] { 127, 0, 0, (byte)n });
                     try
                     {

@@ -108,6 +108,12 @@ namespace LorroTro.Api.Cloud
             get { lock (Gate) return State.Outbox.ToArray(); }
         }
 
+        /// <summary>Whether a device with <paramref name="macAddress"/> is registered in any account.</summary>
+        public bool HasDevice(string macAddress)
+        {
+            lock (Gate) return State.Devices.Any(d => d.Device.MacAddress == NormalizeMac(macAddress));
+        }
+
         /// <summary>Opens a mailed magic link as the user's browser would; false if the link is unknown or has expired.</summary>
         public bool OpenMagicLink(string link) => Invoke(null, false, _ =>
         {
