@@ -29,16 +29,16 @@ namespace LorroTro.Api.Cloud
     {
         #region Catalogue
 
-        internal static readonly Guid Outlet = new Guid("1ea7e8ab-5981-4d9d-8343-3deae13b4fff");
-        internal static readonly Guid Switch = new Guid("5d956555-7890-4c07-b55f-a34e230b6f9c");
-        internal static readonly Guid Metering = new Guid("e4b8c402-e3f8-4ba3-8593-8565664a18bf");
-        internal static readonly Guid Configuration = new Guid("f146db56-b20d-4d74-a5f4-fbd28abdb0f9");
-        internal static readonly Guid PowerState = new Guid("a9e8093e-38cf-4758-bff9-a4b4ad9f0c81");
-        internal static readonly Guid Wattage = new Guid("c73c0220-a122-45c4-bc00-c4f88de34dbf");
-        internal static readonly Guid Voltage = new Guid("b1c83641-18b2-4092-9f0a-ec3c28d8e644");
-        internal static readonly Guid Amperes = new Guid("9bcaa8ce-efcb-4068-9c8f-4bb0093b6984");
-        internal static readonly Guid InUse = new Guid("5f9982cb-aaeb-4d05-9e03-1a739a47fba0");
-        internal static readonly Guid Beep = new Guid("6de145db-2596-422c-be5d-cf8114f6b4d8");
+        internal static readonly Guid Outlet = DeviceFramework.Service.Outlet;
+        internal static readonly Guid Switch = DeviceFramework.Service.Switch;
+        internal static readonly Guid Metering = DeviceFramework.Service.Metering;
+        internal static readonly Guid Configuration = DeviceFramework.Service.Configuration;
+        internal static readonly Guid PowerState = DeviceFramework.Characteristic.PowerState;
+        internal static readonly Guid Wattage = DeviceFramework.Characteristic.Wattage;
+        internal static readonly Guid Voltage = DeviceFramework.Characteristic.Voltage;
+        internal static readonly Guid Amperes = DeviceFramework.Characteristic.Current;
+        internal static readonly Guid InUse = DeviceFramework.Characteristic.InUse;
+        internal static readonly Guid Beep = App.Extended.DeviceFramework.Characteristic.Beep;
         private const double MainsVoltage = 230.0;
 
         #endregion
