@@ -54,7 +54,7 @@ namespace LorroTro.Tests
             lamp.ToggleCommand.Execute(null);
             app.Settle();
             strip.ToggleCommand.Execute(null);
-            Answer(app, "2");
+            app.Answer("2");
 
             Assert.True(lamp.ToggleState);
             Assert.Contains("[snackbar] Lamp turned on", app.Output.ToString());
@@ -69,9 +69,9 @@ namespace LorroTro.Tests
             using var app = await HomeAsync();
             var strip = Open(app, "Strip");
             strip.RenameClickCommand.Execute(null);
-            Answer(app, "Desk strip");
+            app.Answer("Desk strip");
             strip.SubToggleableClickCommand.Execute(strip.SubToggleables[0]);
-            Answer(app, "Monitor");
+            app.Answer("Monitor");
             Assert.Equal(("Desk strip", "Monitor"), (strip.Title, strip.SubToggleables[0].Title));
             app.Phone.Back();
             app.Settle();
@@ -82,8 +82,8 @@ namespace LorroTro.Tests
             app.Settle();
             Assert.False(beep.ToggleState);
             lamp.DeleteButtonClickCommand.Execute(null);
-            Answer(app);
-            Answer(app); // the cloud's deletion event reaches this phone too
+            app.Answer();
+            app.Answer(); // the cloud's deletion event reaches this phone too
 
             Assert.Equal("Desk strip", Assert.Single(Home(app).DevicesViewModel.Data).Name);
             Assert.Equal(1, await CountStoredDevicesAsync());
@@ -132,7 +132,7 @@ namespace LorroTro.Tests
             Assert.Equal(Color.Grey, card.ToggleStateColor);
             await other.Devices.DeleteDeviceAsync(card.Entity.UUID);
             Assert.Contains("[alert] Device deleted", app.Output.ToString());
-            Answer(app);
+            app.Answer();
 
             Assert.Equal("Strip", Assert.Single(Home(app).DevicesViewModel.Data).Name);
         }
@@ -229,15 +229,8 @@ namespace LorroTro.Tests
         private static void Picture(AppFixture app, ViewDeviceViewModel device, string action, string answer)
         {
             device.ImageClickCommand.Execute(null);
-            Answer(app, action);
-            Answer(app, answer);
-        }
-
-        private static void Answer(AppFixture app, string line = "ok")
-        {
-            app.Settle();
-            Assert.True(Phone.Answer(line));
-            app.Settle();
+            app.Answer(action);
+            app.Answer(answer);
         }
 
         private static async Task<int> CountStoredDevicesAsync()

@@ -109,7 +109,7 @@ namespace LorroTro.Tests
             app.World.Join(World.AccessPoint(plug).SSID);
             wizard.NextButtonClickCommand.Execute(null);
             wizard.NextButtonClickCommand.Execute(null);
-            Answer(app);
+            app.Answer();
 
             var configuring = Top<ConfiguringDeviceViewModel>(app);
             Assert.Equal(World.HomeSSID, configuring.UserWifiInfo.SSID);
@@ -150,7 +150,7 @@ namespace LorroTro.Tests
             Until(() => configuring.MainButtonText == Resources.ActionCancel, 10);
             Assert.Equal(string.Format(Resources.TitleConnectToWifi, World.AccessPoint(plug).SSID), configuring.OnboardingTitle);
             configuring.MainButtonClickCommand.Execute(null);
-            Answer(app);
+            app.Answer();
             Until(() => !configuring.IsSetupInProgress, 10);
 
             Assert.Equal(Resources.TitleSetupCancelled, configuring.OnboardingTitle);
@@ -178,7 +178,7 @@ namespace LorroTro.Tests
         {
             Until(() => Phone.IsAsking, 15);
             Assert.Contains(string.Format(Resources.TitleDeviceFoundName, World.AccessPoint(plug).SSID), app.Output.ToString());
-            Answer(app, answer);
+            app.Answer(answer);
         }
 
         // True once the phone's Wi-Fi scan has run again.
@@ -249,13 +249,6 @@ namespace LorroTro.Tests
         {
             Until(() => app.Phone.Top is T, 5);
             return (T)(object)app.Phone.Top;
-        }
-
-        private static void Answer(AppFixture app, string line = "ok")
-        {
-            app.Settle();
-            Assert.True(Phone.Answer(line));
-            app.Settle();
         }
 
         #endregion
