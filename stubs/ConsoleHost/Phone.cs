@@ -72,14 +72,15 @@ namespace LorroTro.ConsoleHost
         /// <summary>
         /// What Setup.InitializeFirstChance does: the platform flag, the placeholder keys and the
         /// platform services; the database goes in <paramref name="dataFolder"/>. Then App.Initialize.
+        /// <paramref name="platform"/> iOS runs the core's iOS flows on the same stand-ins.
         /// </summary>
-        public static Phone Setup(string dataFolder, INetworkService networkService, IOnboardingService onboardingService)
+        public static Phone Setup(string dataFolder, INetworkService networkService, IOnboardingService onboardingService, RuntimePlatform platform = RuntimePlatform.Android)
         {
             var phone = Current = new Phone();
             lock (_questions)
                 _questions.Clear();
             DataCore.DatabaseFolder = dataFolder;
-            DataCore.RuntimePlatform = RuntimePlatform.Android;
+            DataCore.RuntimePlatform = platform;
             AppCore.LorroTroApiKey = "YOUR_API_KEY";
             AppCore.LorroTroApiSecret = "YOUR_API_SECRET";
             ClientCore.LorroTroClientId = "YOUR_CLIENT_ID";
@@ -209,6 +210,10 @@ namespace LorroTro.ConsoleHost
                 vm.ViewAppeared();
                 ((BaseViewModel)vm).AddEventHandlers();
             }
+            // MainActivity.OnResume applies the user's dark mode where it differs from the one in force.
+            var styling = Mvx.IoCProvider.Resolve<IStylingService>();
+            if (viewModel is MainViewModel && styling.DarkModeStyle != AppCore.ActiveUser.Settings.DarkModeStyle)
+                styling.DarkModeStyle = AppCore.ActiveUser.Settings.DarkModeStyle;
         }
 
         // OnPause: the event handlers go again.

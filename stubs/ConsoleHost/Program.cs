@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
 using LorroTro.App.Core.ViewModels;
+using LorroTro.App.Data.Schema;
 using MvvmCross.ViewModels;
 
 namespace LorroTro.ConsoleHost
@@ -25,17 +26,21 @@ namespace LorroTro.ConsoleHost
         plug phoenix|legacy|glass   add a simulated plug in pairing mode
         outbox                list the cloud's mail (codes, magic links)
         link [N]              open magic link N of the outbox (default the last)
+        join SSID             join a Wi-Fi network in range by hand (as an iOS user does)
         help | quit
 {code} in a line stands for the code in the cloud's latest mail that has one.
 A dialog ([alert], [action sheet], [prompt], [picture]) takes the next line as its answer.";
 
-        /// <summary>Entry point.</summary>
+        // A screen's main button is disabled while its CriteriaMet is false, as the layouts bind it.
+        private static readonly string[] MainButtons = { "NextButtonClickCommand", "MainButtonClickCommand", "SubmitButtonClickCommand", "SaveClickCommand", "ChangePasswordButtonClickCommand" };
+
+        /// <summary>Entry point: [DATA_FOLDER] [--ios].</summary>
         public static int Main(string[] args)
         {
-            var folder = Path.GetFullPath(args.Length > 0 ? args[0] : ".");
+            var folder = Path.GetFullPath(args.FirstOrDefault(a => a != "--ios") ?? ".");
             Directory.CreateDirectory(folder);
             var world = new World(folder);
-            var phone = Phone.Setup(folder, world.Network, world.Onboarding);
+            var phone = Phone.Setup(folder, world.Network, world.Onboarding, args.Contains("--ios") ? RuntimePlatform.iOS : RuntimePlatform.Android);
             Phone.Print(Help);
             phone.StartAsync().GetAwaiter().GetResult();
             Phone.Settle(10, 300);
@@ -83,9 +88,8 @@ A dialog ([alert], [action sheet], [prompt], [picture]) takes the next line as i
                     Set(top, phone, Arg(1), Arg(2) ?? string.Empty);
                     break;
                 case "run":
-                    // A screen of steps shows its Next button disabled until the steps' criteria are met.
-                    if (Arg(1) == "NextButtonClickCommand" && top is App.Core.Base.PendingCriteriaViewModel { CriteriaMet: false })
-                        throw new ArgumentException("the Next button is disabled (CriteriaMet = False)");
+                    if (MainButtons.Contains(Arg(1)) && Phone.Property(top.GetType(), "CriteriaMet")?.GetValue(top) is false)
+                        throw new ArgumentException($"the {Arg(1)} button is disabled (CriteriaMet = False)");
                     var command = (ICommand)Find(top, phone, Arg(1));
                     command.Execute(Arg(2) == null ? null : TryFind(top, phone, Item(top, phone, Arg(2))) ?? Arg(2));
                     break;
@@ -122,6 +126,10 @@ A dialog ([alert], [action sheet], [prompt], [picture]) takes the next line as i
                     break;
                 case "link":
                     world.OpenLink(Arg(1));
+                    break;
+                case "join":
+                    if (!world.Join(line.Substring(4).Trim()))
+                        throw new ArgumentException("no such network in range");
                     break;
                 default:
                     throw new ArgumentException("unknown line; type help");

@@ -66,6 +66,9 @@ namespace LorroTro.ConsoleHost
                     address = new IPAddress(new byte[] { 127, 0, 0, (byte)n });
                     try
                     {
+                        // An address is taken while a plug of either port answers there: both are tried first.
+                        foreach (var port in new[] { 8780, 50000 })
+                            new System.Net.Sockets.UdpClient(new IPEndPoint(address, port)).Dispose();
                         plug = generation?.ToLowerInvariant() switch
                         {
                             "phoenix" => new PhoenixPlug(address),

@@ -234,6 +234,33 @@ namespace LorroTro.Tests
             Assert.False(signUp.EmailAddressStep.IsStepComplete);
         }
 
+        [Fact]
+        public async Task MagicLinkAfterLogoutIsExchangedOnce()
+        {
+            using var app = await SignedOutAsync();
+            var login = Top<LoginViewModel>(app);
+            login.ToggleMagicLinkButtonClickCommand.Execute();
+            login.Username = Email;
+            login.Password = Password;
+            app.Tap(login.MainButtonClickCommand);
+            var profile = OpenAccountOption<ProfileViewModel>(app, 0);
+            app.Tap(profile.LogoutButtonClickCommand);
+            app.Answer();
+
+            // The first sign-in screen stays under the new one, as on Android.
+            var again = Top<LoginViewModel>(app);
+            Assert.Contains(login, app.Phone.Stack);
+            again.Username = Email;
+            app.Tap(again.MainButtonClickCommand);
+            app.Answer();
+            Assert.True(LorroTroCloud.Current.OpenMagicLink(LorroTroCloud.Current.Outbox.Last().Link));
+            SpinWait.SpinUntil(() => Phone.IsAsking, 10000);
+            app.Answer();
+
+            Assert.IsType<MainViewModel>(app.Phone.Top);
+            Assert.DoesNotContain("[snackbar]", app.Output.ToString());
+        }
+
         #endregion
 
         #region Helpers

@@ -223,6 +223,26 @@ namespace LorroTro.Tests
             Until(() => model.HasUpdateFailed);
             Assert.False(model.IsUpdateComplete);
             Assert.Null(model.ApplyUpdateCommand);
+            Assert.Contains("[alert] Update failed: The update of Fan failed.", app.Output.ToString());
+        }
+
+        [Fact]
+        public async Task FirmwareUpdateStartedOnScreenIsAnnouncedAndItsRowRemoved()
+        {
+            using var app = await HomeAsync(("Fan", 0x00, "1.2.0"), ("Lamp", 0x01, "1.0.0"));
+            LorroTroCloud.Current.UpdateStepDelay = TimeSpan.FromMilliseconds(20);
+            var updates = OpenFirmwareUpdates(app);
+            var fan = updates.Data.OfType<FirmwareUpdateModel>().Single(m => m.Device.Name == "Fan");
+
+            fan.ApplyUpdateCommand.Execute(null);
+            app.Answer();
+            app.Answer();
+            // One update is left to start: "update all" goes.
+            Assert.DoesNotContain(updates.UpdateAllActionModel, updates.Data);
+            Until(() => fan.IsUpdateComplete);
+            Assert.Contains("[snackbar] Fan is up to date.", app.Output.ToString());
+            // The finished row stays five seconds.
+            Assert.True(SpinWait.SpinUntil(() => !updates.Data.Contains(fan), 10000));
         }
 
         #endregion

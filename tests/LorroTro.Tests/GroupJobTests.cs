@@ -274,6 +274,25 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public async Task GroupEnergyCardFollowsTheMembers()
+        {
+            using var app = await HomeAsync();
+            await GroupAsync(Member("Power strip"), Member("Mini"), Member("Glass"));
+            var card = Card(app);
+            card.ToggleCommand.Execute(null);
+            app.Settle();
+            var view = OpenGroup(app);
+            double Watts() => view.Features.OfType<EnergyFeatureModel>().Single().Wattage;
+            Assert.Equal(120, Watts());
+
+            view.SubToggleableClickCommand.Execute(view.SubToggleables.Single(s => s.Device.Name == "Mini"));
+            app.Answer("1");
+            app.Answer();
+
+            Assert.Equal(60, Watts());
+        }
+
+        [Fact]
         public async Task TimersShowTheLocalTime()
         {
             var zone = Environment.GetEnvironmentVariable("TZ");

@@ -89,7 +89,9 @@ namespace LorroTro.App.Core.ViewModels
 					// view.
 					InvokeOnMainThread(() =>
 					{
-						Data.Add(new FirmwareUpdateModel(device, update));
+						var model = new FirmwareUpdateModel(device, update);
+						model.PropertyChanged += Model_PropertyChanged;
+						Data.Add(model);
 						AddRemoveUpdateAll();
 					});
 				}
@@ -105,8 +107,9 @@ namespace LorroTro.App.Core.ViewModels
 			var tasks = new List<Task<bool>>();
 
 			// Only devices that have not started, finished or failed are included; the same filter
-			// is used for the confirmation count and for AddRemoveUpdateAll.
-			foreach (var model in Data.Where(d => d is FirmwareUpdateModel m && !m.IsUpdateInProgress && !m.IsUpdateComplete && !m.HasUpdateFailed))
+			// is used for the confirmation count and for AddRemoveUpdateAll. The rows are listed
+			// first: a started row removes "update all" from Data.
+			foreach (var model in Data.Where(d => d is FirmwareUpdateModel m && !m.IsUpdateInProgress && !m.IsUpdateComplete && !m.HasUpdateFailed).ToList())
 			{
 				tasks.Add(AppCore.RunTaskAsync(() => ApplyUpdateAsync((FirmwareUpdateModel)model)));
 			}
@@ -194,8 +197,8 @@ namespace LorroTro.App.Core.ViewModels
 				{
 					IsUpdateInProgress = true
 				};
-				// Only these models are subscribed, so completion and failure handling applies
-				// only to updates that were running when the view was created.
+				// Subscribed as the rows LoadInitialPageAsync adds are, so completion and failure
+				// are handled for every row.
 				model.PropertyChanged += Model_PropertyChanged;
 				newModels.Add(model);
 			}

@@ -210,6 +210,11 @@ namespace LorroTro.App.Core.ViewModels
         /// </summary>
         private void Accounts_MagicLinkCompleted(object sender, MagicLinkClickedEventArgs e)
         {
+            // Login screens left under home are still subscribed: the first one to take the link
+            // clears the pending link, and the others leave it.
+            if (e.VerificationUUID != AppClient.Accounts.ActiveMagicLinkVerificationUUID)
+                return;
+
             if (e.Completed)
             {
                 MagicLinkCompleted(e.Username, e.VerificationUUID);

@@ -312,19 +312,20 @@ namespace LorroTro.App.Core.ViewModels
             // Energy
             if (Entity.Items.Any(i => i.Device.Services.Any(s => s.TypeUUID == Service.Metering)))
             {
-                // The check keeps repeated updates from adding a second Energy entry. The entry is
-                // built once from the metering services present at that time and is not rebuilt
-                // when items change, only removed when no metering service is left.
-                if (!Features.Any(f => f.Data is string data && data.Equals(EnergyFeatureID)))
+                // The entry is rebuilt from the metering services present now, so it follows the
+                // group's items; an existing entry is replaced in its place.
+                var energy = new EnergyFeatureModel(Entity.Items.Where(i => i.Device.Services.Any(s =>
+                    s.TypeUUID == Service.Metering)).Select(s => s.Device.Services.FirstOrDefault(se =>
+                    se.TypeUUID == Service.Metering)).Distinct().ToArray())
                 {
-                    toBeAdded.Add(new EnergyFeatureModel(Entity.Items.Where(i => i.Device.Services.Any(s =>
-                        s.TypeUUID == Service.Metering)).Select(s => s.Device.Services.FirstOrDefault(se =>
-                        se.TypeUUID == Service.Metering)).Distinct().ToArray())
-                    {
-                        Data = EnergyFeatureID,
-                        Name = Resources.TitleEnergy,
-                    });
-                }
+                    Data = EnergyFeatureID,
+                    Name = Resources.TitleEnergy,
+                };
+                var index = Features.IndexOf(Features.FirstOrDefault(f => f.Data is string data && data.Equals(EnergyFeatureID)));
+                if (index < 0)
+                    toBeAdded.Add(energy);
+                else
+                    Features[index] = energy;
             }
             else
             {
