@@ -90,7 +90,8 @@ namespace LorroTro.Tests
             var live = (AnalyticsLiveEnergyModel)Assert.Single(energy.TiledData);
             Assert.Equal((60d, 230d, 0.26), (live.Wattage, live.Voltage, live.Amperage));
             var titles = new Dictionary<string, string>();
-            for (var range = 1; range <= 6; range++)
+            // Today comes first: after midnight it holds less than the three hours; the last 30 days, shown last, hold them all.
+            for (var range = 6; range >= 1; range--)
             {
                 energy.ItemClickCommand.Execute(history);
                 app.Answer(range.ToString());
