@@ -8,7 +8,6 @@ using LorroTro.App.Core.Base;
 using LorroTro.App.Droid.Attributes;
 using LorroTro.App.Droid.Base;
 using LorroTro.App.Droid.Views;
-using LorroTro.App.Core.Converters;
 using LorroTro.App.Core.ViewModels;
 using LorroTro.App.Droid.Helper;
 using MvvmCross.Platforms.Android.Presenters.Attributes;

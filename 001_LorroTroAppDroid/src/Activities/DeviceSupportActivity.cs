@@ -5,7 +5,6 @@ using LorroTro.App.Droid.Attributes;
 using LorroTro.App.Droid.Base;
 using LorroTro.App.Core.ViewModels;
 using LorroTro.App.Droid.Helper;
-using LorroTro.App.Core.Data;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace LorroTro.App.Droid.Activities

@@ -16,6 +16,7 @@ using LorroTro.App.Data.Schema;
 using LorroTro.App.Droid.Helper;
 using LorroTro.App.Droid.TemplateSelectors;
 using LorroTro.App.Droid.Views;
+using Color = Android.Graphics.Color;
 
 namespace LorroTro.App.Droid.Activities
 {

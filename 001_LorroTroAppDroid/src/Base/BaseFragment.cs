@@ -42,8 +42,8 @@ namespace LorroTro.App.Droid.Base
         {
             base.OnCreateView(inflater, container, savedInstanceState);
             // The app bar is looked up in the host activity, so the activity layout must contain
-            // app_bar.
-            AppBar = Activity.FindViewById<AppBarLayout>(Resource.Id.app_bar);
+            // MyAppBarLayout.
+            AppBar = Activity.FindViewById<AppBarLayout>(Resource.Id.MyAppBarLayout);
 
             // Throws if the type has no FragmentLayoutAttribute.
             var view = this.BindingInflate(LayoutAttributes.LayoutResourceId, null, false);

@@ -37,8 +37,8 @@ namespace LorroTro.App.Droid.Base
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
             // Looked up on the host activity, not on the fragment's view. It is null if the host
-            // has no MyBottomNavigationView.
-            BottomNavigation = Activity.FindViewById<BottomNavigationView>(Resource.Id.MyBottomNavigationView);
+            // has no bottomNavigationView.
+            BottomNavigation = Activity.FindViewById<BottomNavigationView>(Resource.Id.bottomNavigationView);
             RecyclerView = view.FindViewById<ElevationMvxRecyclerView>(Resource.Id.MyMvxRecyclerView);
             RecyclerView.ItemTemplateSelector = new BaseModelItemTemplateSelector();
 

@@ -14,8 +14,8 @@ namespace LorroTro.App.Droid.Dictionaries
          */
         public static Dictionary<Background, int> Backgrounds { get; } = new Dictionary<Background, int>()
         {
-            { Background.Default, Resource.Drawable.ic_cloud },
-            { Background.DarkModeEnabled, Resource.Drawable.ic_cloud_darker },
+            { Background.CompanyLogo, Resource.Drawable.ic_cloud },
+            { Background.AppIcon, Resource.Drawable.ic_cloud_darker },
         };
     }
 }

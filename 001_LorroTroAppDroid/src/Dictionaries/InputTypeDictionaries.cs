@@ -15,13 +15,13 @@ namespace LorroTro.App.Droid.Dictionaries
          */
         public static Dictionary<InputType, TextInputTypes> InputTypes { get; } = new Dictionary<InputType, TextInputTypes>()
         {
-            { InputType.Basic, TextInputTypes.ClassText },
-            { InputType.Email, TextInputTypes.ClassText | TextInputTypes.TextVariationEmailAddress },
-            { InputType.Username, TextInputTypes.ClassText | TextInputTypes.TextFlagCapWords },
-            { InputType.VerificationCode, TextInputTypes.ClassNumber },
-            { InputType.ResetCode, TextInputTypes.ClassNumber | TextInputTypes.NumberFlagDecimal },
+            { InputType.Default, TextInputTypes.ClassText },
+            { InputType.EmailAddress, TextInputTypes.ClassText | TextInputTypes.TextVariationEmailAddress },
+            { InputType.Name, TextInputTypes.ClassText | TextInputTypes.TextFlagCapWords },
+            { InputType.Number, TextInputTypes.ClassNumber },
+            { InputType.NumberDecimal, TextInputTypes.ClassNumber | TextInputTypes.NumberFlagDecimal },
             { InputType.PhoneNumber, TextInputTypes.ClassPhone },
-            { InputType.Url, TextInputTypes.ClassText | TextInputTypes.TextVariationUri },
+            { InputType.Uri, TextInputTypes.ClassText | TextInputTypes.TextVariationUri },
         };
     }
 }

@@ -30,6 +30,14 @@ namespace LorroTro.App.Droid.Firebase
         // string.
         private void SendNotification(RemoteMessage.Notification notification, IDictionary<string, string> data)
         {
+            // A data-only message has no notification part; its title and body come from the data.
+            string title = notification?.Title, body = notification?.Body;
+            if (notification == null)
+            {
+                data?.TryGetValue("title", out title);
+                data?.TryGetValue("body", out body);
+            }
+
             // Tapping opens the splash screen; ClearTop clears activities above an existing
             // instance instead of stacking another copy.
             var navigationIntent = new Intent(this, typeof(SplashScreenActivity));
@@ -38,8 +46,8 @@ namespace LorroTro.App.Droid.Firebase
             // The channel ID must match a channel created elsewhere, or newer Android versions
             // will not show the notification.
             var notificationBuilder = new NotificationCompat.Builder(this, "general_messaging");
-            notificationBuilder.SetContentTitle(string.IsNullOrWhiteSpace(notification.Title) ? GetString(Resource.String.message) : notification.Title);
-            notificationBuilder.SetContentText(notification.Body);
+            notificationBuilder.SetContentTitle(string.IsNullOrWhiteSpace(title) ? GetString(Resource.String.message) : title);
+            notificationBuilder.SetContentText(body);
             notificationBuilder.SetColor(new Color(ContextCompat.GetColor(this, Resource.Color.light_primary)));
             notificationBuilder.SetSmallIcon(Resource.Drawable.ic_notification);
             notificationBuilder.SetAutoCancel(true);

@@ -1,0 +1,69 @@
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace LorroTro.App.Droid.Views
+{
+    /// <summary>
+    /// ScrollView whose registered views (the app bar) get elevation while its content is scrolled
+    /// away from the top. Inflated from layouts.
+    /// </summary>
+    public class ElevationScrollView : ScrollView
+    {
+        #region Variables
+
+        private readonly ElevationViewCollection _elevationViews = new ElevationViewCollection();
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Used when a layout inflates the view.
+        /// </summary>
+        public ElevationScrollView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        /// <summary>
+        /// Required by Xamarin so the runtime can wrap an existing Java instance.
+        /// </summary>
+        public ElevationScrollView(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Null is ignored, so a layout without an app bar needs no check.
+        /// </summary>
+        public void RegisterElevationView(View view)
+        {
+            _elevationViews.Register(this, view);
+        }
+
+        /// <summary>
+        /// Stops raising the view; it keeps the elevation it has. Null is ignored.
+        /// </summary>
+        public void UnregisterElevationView(View view)
+        {
+            _elevationViews.Unregister(view);
+        }
+
+        protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
+        {
+            base.OnScrollChanged(l, t, oldl, oldt);
+
+            _elevationViews.Update(this);
+        }
+
+        #endregion
+    }
+}
