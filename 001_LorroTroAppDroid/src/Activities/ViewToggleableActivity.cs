@@ -47,7 +47,7 @@ namespace LorroTro.App.Droid.Activities
             base.OnCreate(bundle);
 
             // StatusBar
-            Window.DecorView.SystemUiVisibility = StatusBarVisibility.LightStatusBar;
+            Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
             // Grey 57,57,57 with alpha (int)(0.6 * 255) = 153.
             Window.SetStatusBarColor(new Color(57, 57, 57, (int)(.6 * 255))); // #39393999
 
