@@ -26,10 +26,10 @@ namespace LorroTro.App.Droid.Activities
     public class SplashScreenActivity : MvxSplashScreenAppCompatActivity
     {
         /// <summary>
-        /// Stops the crash handler being subscribed twice if OnCreate runs again on the same
+        /// Stops the crash handler being subscribed again when the process creates another splash
         /// instance.
         /// </summary>
-        private bool _hasAddedExceptionHandler;
+        private static bool _hasAddedExceptionHandler;
 
         /// <summary>
         /// Passes 0 as the layout resource id; the splash theme supplies what is shown.

@@ -278,13 +278,12 @@ namespace LorroTro.App.Droid.Base
             ApplyTheme();
         }
 
-        protected override void OnPause()
+        protected override void OnStop()
         {
-            base.OnPause();
+            base.OnStop();
 
-            // Handlers are detached only when the window still has focus at the moment of pausing.
-            if (HasWindowFocus)
-                RemoveEventHandlers();
+            // Detached on every stop, matching the AddEventHandlers call in OnStart.
+            RemoveEventHandlers();
         }
 
         #endregion

@@ -51,7 +51,7 @@ namespace LorroTro.App.Droid.Firebase
             notificationBuilder.SetColor(new Color(ContextCompat.GetColor(this, Resource.Color.light_primary)));
             notificationBuilder.SetSmallIcon(Resource.Drawable.ic_notification);
             notificationBuilder.SetAutoCancel(true);
-            notificationBuilder.SetPriority((int)NotificationImportance.High);
+            notificationBuilder.SetPriority(NotificationCompat.PriorityHigh);
             // OneShot means the pending intent can be used only once, matching the auto-cancel
             // notification.
             notificationBuilder.SetContentIntent(PendingIntent.GetActivity(this, 0, navigationIntent, PendingIntentFlags.OneShot));

@@ -10,7 +10,16 @@ namespace LorroTro.App.Droid.Helper
         /// <summary>
         /// Read from the DroidCore.StyleID theme on every access, so it follows theme changes.
         /// </summary>
-        public static Color AccentingColor => Application.Context.ObtainStyledAttributes(DroidCore.StyleID, Resource.Styleable.AppTheme).GetColor(Resource.Styleable.AppTheme_colorAccent, Resource.Color.colorAccent);
+        public static Color AccentingColor
+        {
+            get
+            {
+                var attributes = Application.Context.ObtainStyledAttributes(DroidCore.StyleID, Resource.Styleable.AppTheme);
+                var color = attributes.GetColor(Resource.Styleable.AppTheme_colorAccent, Resource.Color.colorAccent);
+                attributes.Recycle();
+                return color;
+            }
+        }
 
         #endregion
     }

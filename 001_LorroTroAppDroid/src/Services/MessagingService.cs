@@ -116,6 +116,10 @@ namespace LorroTro.App.Droid.Services
 
             activity.RunOnUiThread(() =>
             {
+                // A dialog still waiting to be shown is replaced, so HideLoading never loses track
+                // of one.
+                try { _loadingDialog?.Dismiss(); }
+                catch (Exception) { }
                 _loadingDialog = new LoadingDialogFragment(message);
                 _loadingDialog.Show(activity.SupportFragmentManager, "dialog_loading");
             });

@@ -92,6 +92,8 @@ namespace LorroTro.App.Droid.Services
                 WifiManager.StartScan();
 
             _scanForNetworksTaskCompletionSource = new TaskCompletionSource<WifiItem[]>();
+            // Switched off first so a timer still running for the previous scan restarts its full 15 s.
+            _scanForNetworksCountDownTimer.Enabled = false;
             _scanForNetworksCountDownTimer.Enabled = true;
 
             return _scanForNetworksTaskCompletionSource.Task;

@@ -172,7 +172,7 @@ namespace LorroTro.App.Droid.Services
         {
             // Normalised to upper-case hex without colons or quotes so the prefix checks are case-
             // and format-independent.
-            var bssid = WifiManager.ConnectionInfo.BSSID.Replace("\"", string.Empty).Replace(":", string.Empty).ToUpper();
+            var bssid = WifiManager.ConnectionInfo.BSSID?.Replace("\"", string.Empty).Replace(":", string.Empty).ToUpper() ?? string.Empty;
             if (bssid.StartsWith("0025") || bssid.StartsWith("54E4"))
             {
                 for (var i = 0; i < RetryCount; i++)
