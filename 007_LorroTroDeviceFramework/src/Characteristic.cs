@@ -102,13 +102,13 @@ namespace LorroTro.DeviceFramework
         /// Represents the unique identifier of the current lock state of a lock service.
         /// </summary>
         // ReSharper disable once InconsistentNaming
-        public static readonly Guid CurrentLockState = new Guid("5f9982cb-aaeb-4d05-9e03-1a739a47fba0");
+        public static readonly Guid CurrentLockState = new Guid("9676e1bd-93b0-4617-82e6-3225aef31395");
 
         /// <summary>
         /// Represents the unique identifier of the desired lock state of a lock service.
         /// </summary>
         // ReSharper disable once InconsistentNaming
-        public static readonly Guid DesiredLockState = new Guid("5f9982cb-aaeb-4d05-9e03-1a739a47fba0");
+        public static readonly Guid DesiredLockState = new Guid("dc76dd87-f140-42b1-8c84-c824e9dbde0e");
 
         /// <summary>
         /// Gets or sets the unique identifier of the characteristic.

@@ -222,8 +222,7 @@ namespace LorroTro.DeviceFramework
         // ReSharper disable once InconsistentNaming
         public static DeviceTypeCode TypeCodeFromName(string name)
         {
-            // Only four names are accepted here. "legacy", which TypeCodeToName can produce,
-            // throws, so that name does not read back to a code.
+            // Each name that TypeCodeToName can produce reads back to its code.
             if (name.Equals("glass", StringComparison.CurrentCultureIgnoreCase))
                 return DeviceTypeCode.Glass;
             if (name.Equals("home", StringComparison.CurrentCultureIgnoreCase))
@@ -232,6 +231,8 @@ namespace LorroTro.DeviceFramework
                 return DeviceTypeCode.Power;
             if (name.Equals("mini", StringComparison.CurrentCultureIgnoreCase))
                 return DeviceTypeCode.Mini;
+            if (name.Equals("legacy", StringComparison.CurrentCultureIgnoreCase))
+                return DeviceTypeCode.Legacy;
             throw new NotSupportedException("The type name is not supported");
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 
@@ -189,16 +188,13 @@ namespace LorroTro.DeviceFramework
         public static async Task<DeviceManifest> FromXmlFileAsync(string path)
         {
             using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
-            using (var sr = new StreamReader(fs))
+            using (var ms = new MemoryStream())
             {
-                // The file is decoded by StreamReader, which detects a byte-order mark or falls
-                // back to UTF-8, and is then re-encoded as UTF-8 for the serializer.
-                var enc = Encoding.UTF8;
-                var data = await sr.ReadToEndAsync();
-                using (var ms = new MemoryStream(enc.GetBytes(data)))
-                {
-                    return FromXml(ms);
-                }
+                // The raw bytes go to the serializer, which honours a byte-order mark or the XML
+                // declaration's encoding, as the synchronous loader does.
+                await fs.CopyToAsync(ms);
+                ms.Position = 0;
+                return FromXml(ms);
             }
         }
 

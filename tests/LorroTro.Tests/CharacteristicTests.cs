@@ -1,3 +1,4 @@
+using System;
 using LorroTro.DeviceFramework;
 using Xunit;
 
@@ -11,6 +12,35 @@ namespace LorroTro.Tests
             var type = App.Extended.DeviceFramework.Characteristic.TypeCodeFromValue(12.5);
             var raw = Characteristic.ValueToRawValue(12.5);
             Assert.Equal(12.5, Characteristic.RawValueToValue(raw, type));
+        }
+
+        [Fact]
+        public void InUseAndLockStateTypesAreDistinct()
+        {
+            Assert.NotEqual(Characteristic.InUse, Characteristic.CurrentLockState);
+            Assert.NotEqual(Characteristic.InUse, Characteristic.DesiredLockState);
+            Assert.NotEqual(Characteristic.CurrentLockState, Characteristic.DesiredLockState);
+        }
+
+        [Fact]
+        public void ReplacingLinkedServiceMovesBackLink()
+        {
+            var owner = new Service();
+            var oldLink = new Service();
+            var newLink = new Service();
+            owner.LinkedServices.Add(oldLink);
+
+            owner.LinkedServices[0] = newLink;
+
+            Assert.DoesNotContain(owner, oldLink.LinkedServices);
+            Assert.Contains(owner, newLink.LinkedServices);
+            Assert.Equal(newLink, Assert.Single(owner.LinkedServices));
+        }
+
+        [Fact]
+        public void LegacyDeviceTypeNameReadsBack()
+        {
+            Assert.Equal(DeviceTypeCode.Legacy, Device.TypeCodeFromName(Device.TypeCodeToName(DeviceTypeCode.Legacy)));
         }
     }
 }

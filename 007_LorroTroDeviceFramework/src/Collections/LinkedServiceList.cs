@@ -33,7 +33,17 @@ namespace LorroTro.DeviceFramework.Collections
         public Service this[int index]
         {
             get { return _list[index]; }
-            set { _list[index] = value; }
+            set
+            {
+                // As with Add and Remove, the replaced service loses its back-link (unless it is
+                // still listed elsewhere) and the new one gains one.
+                var old = _list[index];
+                _list[index] = value;
+                if (!_list.Contains(old))
+                    old.LinkedServices.Remove(_service);
+                if (!value.LinkedServices.Contains(_service))
+                    value.LinkedServices.Add(_service);
+            }
         }
 
         /// <summary>
@@ -121,9 +131,9 @@ namespace LorroTro.DeviceFramework.Collections
         /// <param name="item">The item.</param>
         public void Insert(int index, Service item)
         {
-            // Insert does not check for duplicates, unlike Add, so the same service can end up
-            // listed twice.
-            _list.Insert(index, item);
+            // As in Add, a service already listed is not inserted a second time.
+            if (!_list.Contains(item))
+                _list.Insert(index, item);
             if (!item.LinkedServices.Contains(_service))
                 item.LinkedServices.Add(_service);
         }
