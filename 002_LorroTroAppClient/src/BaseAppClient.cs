@@ -129,8 +129,9 @@ namespace LorroTro.App.Client
                 ApiClient.Authentication = new OAuth2Authentication(LorroTroClientId, LorroTroClientSecret);
                 ApiClient.Authentication.Deserialize(ActiveUser.Authentication);
             }
-            // Set the event subscription scope if the user event scope hasn't been created
-            if (EventClient.Scope == null)
+            // Set the event subscription scope if the user event scope hasn't been created, or
+            // still holds another token, e.g. that of a user who signed out
+            if (EventClient.Scope == null || EventClient.Scope.AccessToken != (ApiClient.Authentication as OAuth2Authentication)?.AccessToken)
             {
                 // The scope comes only from an OAuth2 access token; other authentication types
                 // leave the scope unset and nothing is subscribed.
@@ -140,9 +141,12 @@ namespace LorroTro.App.Client
                     EventClient.Subscribe();
                 }
             }
+            // Removed first, so assigning a user again does not add the handlers twice.
+            EventClient.Received -= EventClient_Received;
             EventClient.Received += EventClient_Received;
             // By this point Authentication is non-null, because the step above creates it when
             // missing.
+            ApiClient.Authentication.Reauthorized -= Authentication_Reauthorized;
             ApiClient.Authentication.Reauthorized += Authentication_Reauthorized;
         }
     }

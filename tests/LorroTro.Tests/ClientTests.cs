@@ -12,6 +12,8 @@ using LorroTro.App.Data;
 using LorroTro.App.Data.Schema;
 using LorroTro.App.Extended.EventClient;
 using Microsoft.EntityFrameworkCore;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 using Xunit;
 
 namespace LorroTro.Tests
@@ -100,6 +102,36 @@ namespace LorroTro.Tests
                 Assert.Equal(kept.UUID, context.Devices.Single().UUID);
                 Assert.NotEmpty(context.DeviceServiceCharacteristics.Where(c => c.Service.DeviceUUID == kept.UUID));
             }
+        }
+
+        [Fact]
+        public async Task EventsReachTheUserWhoSignsInAfterALogout()
+        {
+            var client = await SignedUpClientAsync();
+            await client.Accounts.LogoutAsync();
+            var verification = await client.Accounts.StartRegistrationAsync("bob@example.com");
+            await client.Accounts.CompleteRegistrationAsync(LorroTroCloud.Current.Outbox.Last().Code, "bob@example.com", "Secret12!", verification.VerificationUUID);
+            var device = await AddCloudDeviceAsync("AABBCCDDEE05");
+            var local = (await client.Devices.GetDevicesAsync()).Single();
+
+            LorroTroCloud.Current.SetOnline(device.UUID, !local.IsOnline);
+
+            Assert.Equal(!device.IsOnline, local.IsOnline);
+        }
+
+        [Fact]
+        public async Task LargeWebPictureWithoutAnExtensionIsScaledDown()
+        {
+            NewClient();
+            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "picture");
+            using (var picture = new Image<Rgba32>(2160, 100))
+            {
+                picture.SaveAsPng(file);
+            }
+
+            var bytes = await new PersonalizationService().LoadPictureFromWebAsync(new Uri(file));
+
+            Assert.Equal(1080, Image.Identify(bytes).Width);
         }
 
         [Fact]

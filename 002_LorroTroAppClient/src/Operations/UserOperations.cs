@@ -20,10 +20,9 @@ namespace LorroTro.App.Client.Operations
 
         private static readonly EmailAddressAttribute _emailAddressAttribute = new EmailAddressAttribute();
         /// <summary>
-        /// Unanchored, so any string containing six consecutive digits matches, e.g. "a1234567"
-        /// passes.
+        /// Exactly six digits, with surrounding whitespace allowed; e.g. "a1234567" fails.
         /// </summary>
-        private static readonly Regex _verificationCodeRegex = new Regex(@"[0-9]{6}");
+        private static readonly Regex _verificationCodeRegex = new Regex(@"^\s*[0-9]{6}\s*$");
 
         #endregion
 

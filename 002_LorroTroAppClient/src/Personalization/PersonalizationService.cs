@@ -106,10 +106,9 @@ namespace LorroTro.App.Client.Personalization
                 image.Mutate(i => i.Resize((int)(image.Width * scale), (int)(image.Height * scale)));
                 using (var memory = new MemoryStream())
                 {
-                    var extension = uri.ToString();
-                    // The output format is looked up from the last four characters of the URL,
-                    // e.g. ".png".
-                    image.Save(memory, image.GetConfiguration().ImageFormatsManager.FindFormatByFileExtension(extension.Substring(extension.Length - 4)));
+                    // The output format is the one detected from the downloaded bytes, so a URL
+                    // with a query string or no extension works too.
+                    image.Save(memory, Image.DetectFormat(binaryStream));
                     return memory.ToArray();
                 }
             }
