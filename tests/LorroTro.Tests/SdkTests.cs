@@ -121,5 +121,45 @@ namespace LorroTro.Tests
             Assert.Equal("127.0.0.1:50001", rescanned.ServerAddress + ":" + rescanned.ServerPort);
             Assert.All(plugs, p => Assert.Equal("home " + DeviceState.Networked, p.SSID + " " + p.State));
         }
+
+        // Plugs that answer a scan and nothing else, as a plug does when it stops replying.
+        class SilentPhoenixPlug(IPAddress address) : PhoenixPlug(address)
+        {
+            protected override byte[] Answer(byte[] r) => PhoenixPacket.Decode(r) is PhoenixQueryAllPacket ? base.Answer(r) : null;
+        }
+
+        class SilentLegacyPlug(IPAddress address) : LegacyPlug(address)
+        {
+            protected override byte[] Answer(byte[] r) => LegacyPacket.Decode(r) is LegacyConfigurePacket { SSID: "" } ? base.Answer(r) : null;
+        }
+
+        class SilentGlassPlug(IPAddress address) : GlassPlug(address)
+        {
+            protected override byte[] Answer(byte[] r) => GlassFrame.Decode(r) is GlassCommandFrame { Command: GlassCommand.BroadcastWLAN } ? base.Answer(r) : null;
+        }
+
+        [Fact(Timeout = 60000)]
+        public async Task SetupOfAPlugThatStopsAnsweringFailsInsteadOfHanging()
+        {
+            using var phoenix = new SilentPhoenixPlug(SdkTests.Loopback(51));
+            using var networked = new SilentPhoenixPlug(SdkTests.Loopback(52)) { State = DeviceState.Networked };
+            using var legacy = new SilentLegacyPlug(SdkTests.Loopback(53));
+            using var glass = new SilentGlassPlug(SdkTests.Loopback(54));
+            var scanner = SdkTests.Scanner(null, phoenix, networked, legacy, glass);
+            await scanner.ScanAsync(TimeSpan.FromMilliseconds(2500));
+            IScannedDevice Device(SimulatedPlug p) => scanner.Results.Single(d => d.RemoteEndPoint.Address.Equals(p.Address));
+            var configurator = new Configurator(new ConfiguratorConfiguration
+            {
+                WiFi = new WiFiConfiguration { SSID = "home", Password = "secret", EncryptionMode = WifiEncryptionMode.WPA },
+                CloudHost = "127.0.0.1",
+                CloudPort = 50001
+            });
+            await Task.WhenAll(
+                Assert.ThrowsAnyAsync<OperationCanceledException>(() => Device(phoenix).IdentifyAsync(TimeSpan.FromSeconds(1))),
+                Assert.ThrowsAsync<TimeoutException>(() => new Onboarder(new OnboarderConfiguration { Token = new string('t', 48) }).OnboardAsync(Device(networked))),
+                Assert.ThrowsAsync<TimeoutException>(() => configurator.ConfigureAsync(Device(phoenix))),
+                Assert.ThrowsAsync<TimeoutException>(() => configurator.ConfigureAsync(Device(legacy))),
+                Assert.ThrowsAsync<Exception>(() => configurator.ConfigureAsync(Device(glass))));
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using LorroTro.DeviceSdk.Cloud;
 using LorroTro.DeviceSdk.Connectivity;
@@ -96,10 +97,13 @@ namespace LorroTro.DeviceSdk.Discovery
         /// <exception cref="InvalidOperationException">
         /// Thrown if the response packet type was unexpected
         /// </exception>
+        /// <exception cref="OperationCanceledException">
+        /// Thrown if the device does not reply within the timeout
+        /// </exception>
         public async Task IdentifyAsync(TimeSpan timeout = new TimeSpan())
         {
             byte[] data = new PhoenixIdentifyPacket().Encode();
-            UdpClient client = new UdpClient();
+            using UdpClient client = new UdpClient();
             // A zero timeout, which is also the parameter default, becomes 5000 ms; any other
             // value is truncated to whole milliseconds.
             client.Client.ReceiveTimeout = timeout.TotalMilliseconds == 0 ? 5000 : (int)timeout.TotalMilliseconds;
@@ -109,7 +113,8 @@ namespace LorroTro.DeviceSdk.Discovery
             await client.SendAsync(data, data.Length, RemoteEndPoint).ConfigureAwait(false);
             // Only the first datagram received is examined, so a stray packet arriving first makes
             // the call throw.
-            UdpReceiveResult result = await client.ReceiveAsync().ConfigureAwait(false);
+            using var cts = new CancellationTokenSource(client.Client.ReceiveTimeout);
+            UdpReceiveResult result = await client.ReceiveAsync(cts.Token).ConfigureAwait(false);
             PhoenixPacket packet = PhoenixPacket.Decode(result.Buffer);
             // Any reply that does not decode to an identify response is treated as a failure.
             if (packet == null || !(packet is PhoenixIdentifyResponsePacket))

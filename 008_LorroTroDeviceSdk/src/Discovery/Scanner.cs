@@ -130,8 +130,9 @@ namespace LorroTro.DeviceSdk.Discovery
                         return;
                     uniqueDevices.Add(key);
                 }
-                foreach (IObserver<IScannedDevice> o in _observers)
-                    o.OnNext(device);
+                lock (_observers)
+                    foreach (IObserver<IScannedDevice> o in _observers)
+                        o.OnNext(device);
                 OnDiscoveredDevice(new DiscoveredDeviceEventArgs(device, device.RemoteEndPoint));
                 // The results list is replaced per scan, so Results reflects only the latest scan.
                 lock (_lastScanResults)

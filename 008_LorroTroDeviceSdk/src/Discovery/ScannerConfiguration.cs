@@ -57,7 +57,7 @@ namespace LorroTro.DeviceSdk.Discovery
             get { return _scanners; }
             set
             {
-                if (_scanners == null)
+                if (value == null)
                     throw new ArgumentNullException("The scanners array cannot be null");
                 _scanners = value;
             } }
@@ -70,7 +70,7 @@ namespace LorroTro.DeviceSdk.Discovery
             get { return _addresses; }
             set
             {
-                if (_addresses == null)
+                if (value == null)
                     throw new ArgumentNullException("The addresses array cannot be null");
                 _addresses = value;
             }
@@ -84,7 +84,7 @@ namespace LorroTro.DeviceSdk.Discovery
             get { return _coders; }
             set
             {
-                if (_coders == null)
+                if (value == null)
                     throw new ArgumentNullException("The coders array cannot be null");
                 _coders = value;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using LorroTro.DeviceSdk.Discovery;
 using LorroTro.DeviceSdk.Networking;
@@ -34,7 +35,7 @@ namespace LorroTro.DeviceSdk.Cloud.Onboarders
 
             byte[] packetBytes = packet.Encode();
 
-            UdpClient client = new UdpClient();
+            using UdpClient client = new UdpClient();
             client.Client.ReceiveTimeout = 5000;
             client.Client.SendTimeout    = 5000;
 
@@ -54,7 +55,8 @@ namespace LorroTro.DeviceSdk.Cloud.Onboarders
 
                 try
                 {
-                    var message = await client.ReceiveAsync();
+                    using var cts = new CancellationTokenSource(client.Client.ReceiveTimeout);
+                    var message = await client.ReceiveAsync(cts.Token);
 
                     decodedPacket = PhoenixPacket.Decode(message.Buffer);
 
@@ -71,9 +73,11 @@ namespace LorroTro.DeviceSdk.Cloud.Onboarders
                 if (!(decodedPacket is PhoenixCloudOnboardResponsePacket))
                     throw new System.IO.InvalidDataException("Invalid response from device");
 
-                // After three attempts with no matching reply, the method returns without error.
-                break;
+                return;
             }
+
+            // Reached after three attempts without a matching reply.
+            throw new TimeoutException("Failed to onboard the device, exhausted retries");
         }
     }
 }

@@ -53,7 +53,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
 
             // Both frames go out with serial 0, and the serial never advances.
             byte serial = 0;
-            UdpClient client = new UdpClient();
+            using UdpClient client = new UdpClient();
             client.Client.ReceiveTimeout = 5000;
             client.Client.SendTimeout = 5000;
 
@@ -86,7 +86,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                     catch (Exception x)
                     {
                         exception = x;
-                        await Task.Delay(1500).ConfigureAwait(false);
+                        await Task.Delay(1500, cancellationToken).ConfigureAwait(false);
                         continue;
                     }
 
@@ -94,7 +94,9 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
 
                     try
                     {
-                        var response = await client.ReceiveAsync().ConfigureAwait(false);
+                        using var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                        cts.CancelAfter(client.Client.ReceiveTimeout);
+                        var response = await client.ReceiveAsync(cts.Token).ConfigureAwait(false);
 
                         // Only a Status frame echoing ConfigureHostPort ends the loop. A timeout
                         // or any other reply spends one of the three attempts.
@@ -102,7 +104,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                             && response.Buffer[1] == (byte)GlassCommand.ConfigureHostPort)
                             break;
                     }
-                    catch (Exception) { }
+                    catch (Exception) when (!cancellationToken.IsCancellationRequested) { }
                 }
 
                 // The loop leaves updateAttempts at 3 only when no matching reply came.
@@ -110,7 +112,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                     throw new Exception("Failed to update the server configuration");
 
                 // delay an inconvenient amount of time or the device-reboot will corrupt the next packet
-                await Task.Delay(10000).ConfigureAwait(false);
+                await Task.Delay(10000, cancellationToken).ConfigureAwait(false);
             }
 
             if (ctx.Configuration.WiFi != null &&
@@ -122,7 +124,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                     throw new InvalidOperationException("Invalid configuration, requires WiFi information and encryption mode");
                 
                 // delay an inconvenient amount of time or the device-reboot will corrupt the next packet
-                await Task.Delay(5000).ConfigureAwait(false);
+                await Task.Delay(5000, cancellationToken).ConfigureAwait(false);
 
                 byte[] ssid     = Encoding.ASCII.GetBytes(ctx.Configuration.WiFi.SSID);
                 byte[] password = Encoding.ASCII.GetBytes(ctx.Configuration.WiFi.Password);
@@ -158,7 +160,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                 var setNetworkBytes = setNetworkPacket.Encode();
 
                 // No reply is awaited here. The first send that succeeds ends the loop, and three
-                // failed sends end it silently.
+                // failed sends fail the configuration.
                 int updateAttempts = 0;
                 for (updateAttempts = 0; updateAttempts < 3; updateAttempts++)
                 {
@@ -168,12 +170,15 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                     }
                     catch (Exception)
                     {
-                        await Task.Delay(10000).ConfigureAwait(false);
+                        await Task.Delay(10000, cancellationToken).ConfigureAwait(false);
                         continue;
                     }
 
                     break;
                 }
+
+                if (updateAttempts >= 3)
+                    throw new Exception("Failed to set the Wi-Fi network");
             }
         }
     }

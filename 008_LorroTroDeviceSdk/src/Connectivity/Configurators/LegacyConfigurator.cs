@@ -84,7 +84,8 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
 
                     try
                     {
-                        var message = await client.ReceiveAsync();
+                        using var cts = new CancellationTokenSource(client.Client.ReceiveTimeout);
+                        var message = await client.ReceiveAsync(cts.Token);
 
                         decodedPacket = LegacyPacket.Decode(message.Buffer);
 
@@ -112,10 +113,13 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
                     }
                 }
 
-                // Runs at the end of every attempt that got past the send, so any later attempt
-                // sends on a disposed client.
+                // Reached once the send (and for other types the handshake) has succeeded.
                 client.Dispose();
+                return;
             }
+
+            client.Dispose();
+            throw new TimeoutException("Failed to configure the device, exhausted retries");
         }
     }
 }

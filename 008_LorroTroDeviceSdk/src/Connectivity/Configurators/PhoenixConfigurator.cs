@@ -79,7 +79,8 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
 
                 try
                 {
-                    var message = await client.ReceiveAsync();
+                    using var cts = new CancellationTokenSource(client.Client.ReceiveTimeout);
+                    var message = await client.ReceiveAsync(cts.Token);
 
                     decodedPacket = PhoenixPacket.Decode(message.Buffer);
 
@@ -112,6 +113,7 @@ namespace LorroTro.DeviceSdk.Connectivity.Configurators
             }
 
             // Reached after three attempts without the device dropping off the network.
+            client.Dispose();
             throw new TimeoutException("Failed to configure the device, exhausted retries");
         }
     }

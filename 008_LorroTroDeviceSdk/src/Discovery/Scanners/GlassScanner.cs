@@ -17,7 +17,7 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
 
         public async Task ScanAsync(ScannerContext ctx, TimeSpan timeout, ScannerDeviceCallback deviceCallback)
         {
-            UdpClient scanClient = new UdpClient();
+            using UdpClient scanClient = new UdpClient();
             scanClient.EnableBroadcast = true;
             scanClient.Client.ReceiveTimeout = (int)timeout.TotalMilliseconds;
             var timeoutWait = Task.Delay(timeout);
@@ -49,10 +49,11 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
             Task firstTask = null;
             while ((firstTask = await Task.WhenAny(timeoutWait, receiveTask)) != timeoutWait)
             {
-                UdpReceiveResult result = ((Task<UdpReceiveResult>)firstTask).Result;
+                UdpReceiveResult result;
                 GlassFrame frame = null;
                 try
                 {
+                    result = ((Task<UdpReceiveResult>)firstTask).Result;
                     frame = GlassFrame.Decode(result.Buffer);
                     // Only information status frames describe a device; every other frame is
                     // skipped.

@@ -16,7 +16,7 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
 
         public async Task ScanAsync(ScannerContext ctx, TimeSpan timeout, ScannerDeviceCallback deviceCallback)
         {
-            UdpClient scanClient = new UdpClient();
+            using UdpClient scanClient = new UdpClient();
             scanClient.EnableBroadcast = true;
             scanClient.Client.ReceiveTimeout = (int)timeout.TotalMilliseconds;
             var timeoutWait = Task.Delay(timeout);
@@ -38,10 +38,11 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
             Task firstTask = null;
             while ((firstTask = await Task.WhenAny(timeoutWait, receiveTask)) != timeoutWait)
             {
-                UdpReceiveResult result = ((Task<UdpReceiveResult>)firstTask).Result;
+                UdpReceiveResult result;
                 LegacyPacket responsePacket = null;
                 try
                 {
+                    result = ((Task<UdpReceiveResult>)firstTask).Result;
                     responsePacket = LegacyPacket.Decode(result.Buffer);
                     // Only replies whose serial matches 0 are accepted.
                     if (responsePacket.Serial != (ushort)ctx.Serial)

@@ -16,7 +16,7 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
 
         private async Task ScanAsync(PhoenixPacket packet, ScannerContext ctx, TimeSpan timeout, ScannerDeviceCallback deviceCallback)
         {
-            UdpClient scanClient = new UdpClient();
+            using UdpClient scanClient = new UdpClient();
             scanClient.EnableBroadcast = true;
             scanClient.Client.ReceiveTimeout = (int)timeout.TotalMilliseconds;
             var timeoutWait = Task.Delay(timeout);
@@ -37,10 +37,11 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
             // The loop runs until the shared deadline passes, however many replies come in.
             while ((firstTask = await Task.WhenAny(timeoutWait, receiveTask)) != timeoutWait)
             {
-                UdpReceiveResult result = ((Task<UdpReceiveResult>)firstTask).Result;
+                UdpReceiveResult result;
                 PhoenixPacket responsePacket = null;
                 try
                 {
+                    result = ((Task<UdpReceiveResult>)firstTask).Result;
                     responsePacket = PhoenixPacket.Decode(result.Buffer);
                     // Replies carrying another scan's serial are skipped, keeping concurrent scans
                     // apart.
