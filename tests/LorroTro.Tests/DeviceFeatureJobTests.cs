@@ -209,6 +209,18 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public async Task RepeatingTimerOnTodayWhoseTimeHasPassedIsDueNextWeek()
+        {
+            using var app = await HomeAsync(("Lamp", 0x01, "1.0.0"));
+            Open<DeviceTimersViewModel>(app, OpenDevice(app), Feature.TimersFeatureID).AddTimerClickCommand.Execute(null);
+            var add = Top<AddDeviceTimerViewModel>(app);
+            add.Time = TimeSpan.Zero;
+            var today = Enum.Parse<LorroTro.Api.Schema.TimerRepetition>(DateTime.Now.DayOfWeek.ToString());
+
+            Assert.Equal(DateTime.Today.AddDays(7).ToUniversalTime(), add.GetTimerDateTime(today));
+        }
+
+        [Fact]
         public async Task FirmwareUpdateFailsWhenTheDeviceDropsOff()
         {
             using var app = await HomeAsync(("Fan", 0x00, "1.2.0"));

@@ -164,6 +164,23 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public async Task PictureThatCannotBeSavedIsPutBack()
+        {
+            using var app = await HomeAsync();
+            var lamp = Open(app, "Lamp");
+            var before = lamp.Image;
+
+            // With the database folder gone the save fails.
+            DataCore.DatabaseFolder = Path.Combine(app.Folder, "gone");
+            lamp.OnImageChosen(LorroTro.App.Client.Properties.Resources.ImageLorroTroMini);
+            app.Settle();
+            DataCore.DatabaseFolder = app.Folder;
+
+            Assert.Equal(before, lamp.Image);
+            Assert.Contains("[snackbar] " + App.Core.Properties.Resources.ErrorUnknown, app.Output.ToString());
+        }
+
+        [Fact]
         public async Task OfflineDeviceIsNotSwitchedFromItsCard()
         {
             using var app = await HomeAsync();
@@ -175,6 +192,14 @@ namespace LorroTro.Tests
 
             Assert.Contains("[snackbar] Lamp is offline", app.Output.ToString());
             Assert.DoesNotContain("[analytics] toggle", app.Output.ToString());
+        }
+
+        [Fact]
+        public void OnlineDeviceWithoutOutletsReadsOff()
+        {
+            using var app = new AppFixture();
+
+            Assert.False(new DeviceModel(new App.Data.Entities.DeviceEntity { IsOnline = true }).ToggleState);
         }
 
         #endregion

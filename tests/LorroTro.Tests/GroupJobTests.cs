@@ -121,6 +121,24 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public async Task GroupPictureThatCannotBeSavedIsPutBack()
+        {
+            using var app = await HomeAsync();
+            await GroupAsync(Member("Power strip"), Member("Mini"));
+            var view = OpenGroup(app);
+            var before = view.Image;
+
+            // With the database folder gone the save fails.
+            App.Data.DataCore.DatabaseFolder = Path.Combine(app.Folder, "gone");
+            view.OnImageChosen(LorroTro.App.Client.Properties.Resources.ImageLorroTroMini);
+            app.Settle();
+            App.Data.DataCore.DatabaseFolder = app.Folder;
+
+            Assert.Equal(before, view.Image);
+            Assert.Contains("[snackbar] " + App.Core.Properties.Resources.ErrorUnknown, app.Output.ToString());
+        }
+
+        [Fact]
         public async Task AddDevicesOffersOnlyNonMembers()
         {
             using var app = await HomeAsync();

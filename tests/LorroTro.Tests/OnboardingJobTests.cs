@@ -136,6 +136,24 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public void IosDeviceListShowsNoLoadingHintOverItsOptionsAndAPictureFollowsItsType()
+        {
+            using var app = new AppFixture();
+            var choose = new ChooseDeviceViewModel();
+            choose.Prepare();
+            var option = new App.Core.Models.iOSOnboarding.ChooseDeviceModel();
+            var raised = new System.Collections.Generic.List<string>();
+            choose.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            option.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            choose.ViewAppearing();
+            option.DeviceType = App.Core.Schema.iOSOnboarding.NonHomeKitDevice.Glass;
+
+            Assert.DoesNotContain(nameof(choose.ShowLoading), raised);
+            Assert.Contains(nameof(option.Image), raised);
+        }
+
+        [Fact]
         public async Task PlugNetworkGoneAsksToJoinByHandAndCancels()
         {
             using var app = await HomeAsync();
@@ -155,6 +173,32 @@ namespace LorroTro.Tests
 
             Assert.Equal(Resources.TitleSetupCancelled, configuring.OnboardingTitle);
             Assert.Equal(Resources.ActionBack, configuring.MainButtonText);
+        }
+
+        [Fact]
+        public void SetupWithoutHomeWifiEndsInItsError()
+        {
+            using var app = new AppFixture();
+            var configuring = new ConfiguringDeviceViewModel();
+            configuring.Prepare(new ConfiguringDeviceViewModel.NavigationParams { DeviceWifi = new WifiItem { SSID = OnboardingUtil.LegacySSID } });
+
+            configuring.RunOnboarding();
+
+            Until(() => !configuring.IsSetupInProgress, 5);
+            Assert.Equal(Resources.ErrorInvalidSetupData, configuring.OnboardingSubtitle);
+        }
+
+        [Fact]
+        public void ScanThatFailsIsTriedAgain()
+        {
+            using var app = new AppFixture();
+            app.World.Network.ScanInterval = TimeSpan.FromSeconds(1);
+            app.Start();
+            var scans = 0;
+            MvvmCross.Mvx.IoCProvider.RegisterSingleton<LorroTro.App.Core.Services.INetworkService>(new WifiOff());
+            AppCore.NetworkService.ScanBegun += (s, e) => Interlocked.Increment(ref scans);
+
+            Until(() => scans >= 2, 10);
         }
 
         #endregion
@@ -244,6 +288,14 @@ namespace LorroTro.Tests
         }
 
         private static int Count(string text, string part) => text.Split(part).Length - 1;
+
+        // The phone's Wi-Fi switched off: every scan fails.
+        private class WifiOff : LorroTro.App.Core.Services.INetworkService
+        {
+            public TimeSpan ScanInterval => TimeSpan.FromSeconds(1);
+
+            public Task<WifiItem[]> ScanForNetworksAsync() => Task.FromException<WifiItem[]>(new InvalidOperationException("Wi-Fi is off"));
+        }
 
         private static T Top<T>(AppFixture app)
         {

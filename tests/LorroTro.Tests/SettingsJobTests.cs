@@ -210,6 +210,20 @@ namespace LorroTro.Tests
         }
 
         [Fact]
+        public async Task DeveloperOptionsSaveThatFailsIsShown()
+        {
+            using var app = await AccountAsync();
+            var about = (AboutAppViewModel)Open(app, 7);
+
+            // With the database folder gone the save fails.
+            App.Data.DataCore.DatabaseFolder = System.IO.Path.Combine(app.Folder, "gone");
+            for (var i = 0; i < 10; i++)
+                about.ImageClickCommand.Execute(null);
+            Until(() => app.Output.ToString().Contains("[snackbar] " + App.Core.Properties.Resources.ErrorUnknown));
+            App.Data.DataCore.DatabaseFolder = app.Folder;
+        }
+
+        [Fact]
         public async Task ProblemWithoutArticleIsSentStraightAway()
         {
             using var app = await AccountAsync();
@@ -225,6 +239,25 @@ namespace LorroTro.Tests
 
             Assert.Empty(support.Articles);
             Assert.Equal("We have received your problem about Ideas and feedback", LorroTroCloud.Current.Outbox.Last().Subject);
+        }
+
+        [Fact]
+        public async Task ProblemShowsCategoriesArrivingLaterAndTheirArticleAfterAQuestion()
+        {
+            using var app = await AccountAsync();
+            var support = new AppSupportViewModel();
+            support.Prepare();
+            support.SelectedRequestType = support.RequestTypes[1];
+            var raised = new System.Collections.Generic.List<string>();
+            support.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            support.ViewAppearing();
+            app.Settle();
+            Assert.Contains(nameof(support.ShowCategories), raised);
+            support.SelectedRequestType = support.RequestTypes[0];
+            support.SelectedRequestType = support.RequestTypes[1];
+
+            Assert.EndsWith("/getting-started", support.Articles.Single().Link);
         }
 
         #endregion

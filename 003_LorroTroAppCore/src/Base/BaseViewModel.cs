@@ -71,7 +71,8 @@ namespace LorroTro.App.Core.Base
 
 		/// <summary>
 		/// The state is stored in AppCore.SavedInstanceStates and only its GUID goes into the
-		/// bundle; when nothing is saved, no key is written.
+		/// bundle; when nothing is saved, no key is written. Each save replaces this view model's
+		/// earlier entry, which only an older bundle could name.
 		/// </summary>
 		protected override void SaveStateToBundle(IMvxBundle bundle)
 		{
@@ -79,11 +80,12 @@ namespace LorroTro.App.Core.Base
 
 			var outState = new Dictionary<string, object>();
 			OnSaveInstanceState(outState);
+			AppCore.SavedInstanceStates.RemoveAll(s => s.Key == _savedInstanceStateUuid);
 
 			if(outState.Count < 1)
 				return;
 
-			var uuid = System.Guid.NewGuid();
+			var uuid = _savedInstanceStateUuid = System.Guid.NewGuid();
 
 			AppCore.SavedInstanceStates.Add(new KeyValuePair<System.Guid, IDictionary<string, object>>(uuid, outState));
 			bundle.Data.Add(SavedInstanceStateUUID, uuid.ToString());
@@ -114,6 +116,7 @@ namespace LorroTro.App.Core.Base
 		
 		// Private Declarations
 		private string _title = string.Empty;
+		private System.Guid _savedInstanceStateUuid;
 	}
 
 	public class BaseViewModel<TNavigationParams> : BaseViewModel, IMvxViewModel<TNavigationParams> where TNavigationParams : class

@@ -326,17 +326,17 @@ namespace LorroTro.App.Core.Base
 			}
 
 			// time already over? aggregate it to next week at most
-			if (timerRepetition.HasFlag(TimerRepetitionForDayOfWeek(DateTime.Now.DayOfWeek)))
+			if (timeOfDay > DateTime.Now && timerRepetition.HasFlag(TimerRepetitionForDayOfWeek(DateTime.Now.DayOfWeek)))
 			{
-				// When today is one of the repeat days, today's date is returned at the chosen
-				// time.
+				// When today is one of the repeat days and the chosen time is still to come, today's
+				// date is returned at the chosen time.
 				return timeOfDay.ToUniversalTime();
 			}
 
-			// Checks the next six days in order and takes the first one whose weekday is set. For
+			// Checks the next seven days in order and takes the first one whose weekday is set. For
 			// example, on a Wednesday with only Friday set, i is 2, giving Friday at the chosen
-			// time.
-			for (int i = 1; i < 7; i++)
+			// time; with only Wednesday set and the time past, i is 7, giving next Wednesday.
+			for (int i = 1; i <= 7; i++)
 			{
 				// select first upcoming day of week, and add the missing timespan until given week day occurs
 				if (timerRepetition.HasFlag(TimerRepetitionForDayOfWeek(DateTime.Now.AddDays(i).DayOfWeek)))

@@ -43,8 +43,9 @@ namespace LorroTro.App.Core.Base
 
         /// <summary>
         /// Derived from Data; Data_CollectionChanged raises it whenever items are added or removed.
+        /// Typed lists override it to read their own Data.
         /// </summary>
-        public bool IsDataEmpty => Data.Count < 1;
+        public virtual bool IsDataEmpty => Data.Count < 1;
 
         public bool IsDataLoading { get; set; }
 
@@ -190,8 +191,9 @@ namespace LorroTro.App.Core.Base
     }
 
     /// <summary>
-    /// Typed variant. Its Data, IsDataEmpty, ItemClicked and ItemClickCommand hide the untyped base
-    /// members with TModel-typed ones, and the base instances remain separate objects.
+    /// Typed variant. Its Data, ItemClicked and ItemClickCommand hide the untyped base members with
+    /// TModel-typed ones, and the base instances remain separate objects. IsDataEmpty overrides the
+    /// base one so the base loading logic reads the typed Data.
     /// </summary>
     public class ListViewModel<TModel> : ListViewModel where TModel : BaseModel
     {
@@ -199,7 +201,7 @@ namespace LorroTro.App.Core.Base
 
         public new MvxObservableCollection<TModel> Data { get; } = new MvxObservableCollection<TModel>();
 
-        public new bool IsDataEmpty => Data.Count < 1;
+        public override bool IsDataEmpty => Data.Count < 1;
 
         public new IMvxCommand ItemClickCommand { get; private set; }
 

@@ -16,7 +16,7 @@ namespace LorroTro.App.Core.Base
 
         #region Properties
 
-        public bool IsDataEmpty
+        public override bool IsDataEmpty
         {
             get
             {

@@ -202,7 +202,10 @@ namespace LorroTro.App.Core.Base
                 }
                 else if (requestType == "problem")
                 {
-                    // Switching to a problem selects the first category when one is loaded.
+                    // Switching to a problem selects the first category when one is loaded. The
+                    // selection is cleared first so that its article replaces the FAQ article even
+                    // when that category was already selected.
+                    _selectedCategory = null;
                     if (Categories.Count > 0)
                         SelectedCategory = Categories[0];
                 }
@@ -375,6 +378,7 @@ namespace LorroTro.App.Core.Base
                 return;
 
             UpdateCollection(response.Categories);
+            RaisePropertyChanged(() => ShowCategories);
         }
 
         public override void RemoveEventHandlers()

@@ -12,8 +12,7 @@ namespace LorroTro.App.Core.Dictionaries
     {
         /// <summary>
         /// Green marks a switch-on or an available state, orange marks off or unavailable, and red
-        /// is used only for an overload. Switched off by an external app is green here, unlike the
-        /// other switch-off events.
+        /// is used only for an overload.
         /// </summary>
         public static Dictionary<EventListItem, Color> IconColors { get; } = new Dictionary<EventListItem, Color>
         {
@@ -31,7 +30,7 @@ namespace LorroTro.App.Core.Dictionaries
             { EventListItem.ServiceSwitchedOnDevice,    Color.Green },
             { EventListItem.ServiceSwitchedOffDevice,   Color.Orange },
             { EventListItem.ServiceSwitchedOnExternalApp,Color.Green },
-            { EventListItem.ServiceSwitchedOffExternalApp,Color.Green },
+            { EventListItem.ServiceSwitchedOffExternalApp,Color.Orange },
             { EventListItem.DeviceCreated,              Color.Green },
             { EventListItem.Unknown,                    Color.Grey }
         };

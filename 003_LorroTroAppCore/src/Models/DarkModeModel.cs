@@ -78,8 +78,9 @@ namespace LorroTro.App.Core.Models
                 }
             );
 
-            // If the saved style is not offered, this yields null and the setter's cast throws.
-            SelectedStyle = Styles.FirstOrDefault(s => (DarkModeStyle)s.Data == AppCore.ActiveUser.Settings.DarkModeStyle);
+            // The backing field is set so that showing the stored style neither saves nor logs it.
+            // If the saved style is not offered, nothing is selected.
+            _selectedStyle = Styles.FirstOrDefault(s => (DarkModeStyle)s.Data == AppCore.ActiveUser.Settings.DarkModeStyle);
         }
 
         #endregion

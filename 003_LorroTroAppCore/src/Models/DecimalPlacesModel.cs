@@ -106,10 +106,11 @@ namespace LorroTro.App.Core.Models
         /// </summary>
         private void SaveUserTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            AppCore.SaveUserSettings();
-
-            // Stopping after one run makes the timer one-shot per burst of changes.
+            // Stopping after one run makes the timer one-shot per burst of changes; it is stopped
+            // before the save, so a change made during the save starts the timer again.
             _saveUserTimer.Enabled = false;
+
+            AppCore.SaveUserSettings();
 
             AnalyticsService.LogEvent
             (

@@ -69,8 +69,9 @@ namespace LorroTro.App.Core.Models
                 }
             );
 
-            // If the saved range has no entry, this gives null and the setter throws.
-            SelectedDefaultDateRange = DateRanges.FirstOrDefault(d => (DateRange)d.Data == AppCore.ActiveUser.Settings.DefaultDateRange);
+            // The backing field is set so that showing the stored range neither saves nor logs it.
+            // If the saved range has no entry, nothing is selected.
+            _defaultDateRange = DateRanges.FirstOrDefault(d => (DateRange)d.Data == AppCore.ActiveUser.Settings.DefaultDateRange);
         }
 
         #endregion

@@ -50,8 +50,8 @@ namespace LorroTro.App.Core.Models
                     return true;
                 }
 
-                // Index 0 throws when the device has no toggleable services.
-                var entity = ToggleableServices[0]?.Characteristics.FirstOrDefault(c => c.TypeUUID == Characteristic.PowerState);
+                // A device with no toggleable services reads off.
+                var entity = ToggleableServices.FirstOrDefault()?.Characteristics.FirstOrDefault(c => c.TypeUUID == Characteristic.PowerState);
 
                 return entity?.ValueAsBool() == true;
             }
@@ -92,6 +92,7 @@ namespace LorroTro.App.Core.Models
                 case nameof(Entity.IsOnline):
                 {
                     OnPropertyChanged(nameof(IsOnline));
+                    OnPropertyChanged(nameof(ToggleState));
                     OnPropertyChanged(nameof(ToggleStateColor));
 
                     break;

@@ -64,10 +64,11 @@ namespace LorroTro.App.Core.Models
 
         private void SaveUserTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            AppCore.SaveUserSettings();
-
-            // Disabled after saving, so the next edit starts a new 2-second window.
+            // Disabled before saving, so the next edit, even one made during the save, starts a new
+            // 2-second window.
             _saveUserTimer.Enabled = false;
+
+            AppCore.SaveUserSettings();
 
             AnalyticsService.LogEvent("set_energy_tariff", new KeyValuePair<string, string>("tariff", AppCore.ActiveUser.Settings.EnergyTariff.ToString()));
         }

@@ -40,10 +40,10 @@ namespace LorroTro.App.Core.Models
       private void SaveUserTimer_Elapsed(object sender, ElapsedEventArgs e)
       {
          // Elapsed runs on a thread-pool thread, not the UI thread.
-         AppCore.SaveUserSettings();
          // The timer auto-resets by default. Disabling it here makes it fire once per burst of
-         // edits.
+         // edits; it is disabled before the save, so an edit made during the save starts it again.
          _saveUserTimer.Enabled = false;
+         AppCore.SaveUserSettings();
       }
       //---------------------------------------------------------------------------------------------------
       #endregion

@@ -65,9 +65,17 @@ namespace LorroTro.App.Core.Services
             ScanCountdownTimer.Enabled = false;
             ScanBegun?.Invoke(this, new EventArgs());
 
-            var wifiItems = await NetworkService.ScanForNetworksAsync().ConfigureAwait(false);
+            try
+            {
+                var wifiItems = await NetworkService.ScanForNetworksAsync().ConfigureAwait(false);
 
-            UpdateWifiItems(wifiItems);
+                UpdateWifiItems(wifiItems);
+            }
+            catch (Exception)
+            {
+                // A failed scan, for example with Wi-Fi off or permission missing, keeps the last
+                // results; the countdown below still restarts, so scanning goes on.
+            }
 
             // Restarts the countdown; for example, a 30-second interval gives 30 ticks before the
             // next scan.
@@ -91,7 +99,8 @@ namespace LorroTro.App.Core.Services
                 CancelButtonClickAction = () =>
                 {
                     // "Not yet" hides this SSID and BSSID pair until restart; the list only grows.
-                    _lorroTroNetworkBlacklist.Add(wifiItem);
+                    lock (_lorroTroNetworkBlacklist)
+                        _lorroTroNetworkBlacklist.Add(wifiItem);
                 }
             };
 
@@ -139,7 +148,9 @@ namespace LorroTro.App.Core.Services
 
             // Only one alert is raised per scan, for the first plug that is not dismissed; the
             // same plug is offered again on every later scan until dismissed.
-            var notifyUserDevice = LorroTroNetworks.FirstOrDefault(w => !_lorroTroNetworkBlacklist.Any(wi => wi.SSID.Equals(w.SSID) && wi.BSSID.Equals(w.BSSID)));
+            WifiItem notifyUserDevice;
+            lock (_lorroTroNetworkBlacklist)
+                notifyUserDevice = LorroTroNetworks.FirstOrDefault(w => !_lorroTroNetworkBlacklist.Any(wi => wi.SSID.Equals(w.SSID) && wi.BSSID.Equals(w.BSSID)));
 
             if (notifyUserDevice != null)
                 NotifyUserForFoundDevice(notifyUserDevice);

@@ -58,7 +58,8 @@ namespace LorroTro.App.Core.ViewModels
             else
             {
                 int c = _clicks;
-                await Task.Delay(500).ConfigureAwait(false);
+                // Resumes on the UI thread that took the tap, so the count is changed on one thread.
+                await Task.Delay(500);
                 // If no tap arrived during the delay, the count has not risen, so the sequence
                 // restarts.
                 if (_clicks <= c)
@@ -87,12 +88,12 @@ namespace LorroTro.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Fire-and-forget. The caller does not wait for the save, and failures are not reported to
-        /// it.
+        /// Fire-and-forget. The caller does not wait for the save; a failure is shown by
+        /// AppCore.RunTaskAsync.
         /// </summary>
         private async void Save()
         {
-            await AppClient.Users.SaveUserSettingsAsync(ActiveUser.Settings).ConfigureAwait(false);
+            await AppCore.RunTaskAsync(() => AppClient.Users.SaveUserSettingsAsync(ActiveUser.Settings)).ConfigureAwait(false);
         }
     }
 }

@@ -29,9 +29,9 @@ namespace LorroTro.App.Core.ViewModels
         {
             base.OnItemClicked(item);
 
-            // A row already added to the group is ignored, so a repeated tap never sends a second
-            // add request.
-            if (item.IsAdded)
+            // A row already added to the group, or still being added, is ignored, so a repeated
+            // tap never sends a second add request.
+            if (item.IsAdded || item.IsAdding)
                 return;
 
             var newItem = new GroupAddItemEntity
@@ -60,10 +60,10 @@ namespace LorroTro.App.Core.ViewModels
             MessagingService.Snackbar(String.Format(Resources.MessageAddItemSuccess, item.Title));
 
             // The added row stays visible for three seconds so the user can see its added state
-            // before it leaves the list.
+            // before it leaves the list; the bound list is changed on the main thread.
             await Task.Delay(TimeSpan.FromSeconds(3)).ConfigureAwait(false);
 
-            Data.Remove(item);
+            InvokeOnMainThread(() => Data.Remove(item));
         }
 
         public async override Task LoadInitialPageAsync()

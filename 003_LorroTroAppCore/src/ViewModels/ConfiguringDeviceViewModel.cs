@@ -385,11 +385,9 @@ namespace LorroTro.App.Core.ViewModels
             this.ShowMainButton = false;
             this.ShowProgress = true;
 
-            // A null list from missing Wi-Fi data would make the foreach throw; this cannot be
-            // reached with null data once RunSetupChecksAsync guards, because
-            // ConstructOnboardingTasks returns null first, so the Wi-Fi data must be set before
-            // this is called.
-            ICollection<Func<Task>> tasks = this.ConstructOnboardingTasks();
+            // ConstructOnboardingTasks returns null when Wi-Fi data is missing; the setup check
+            // alone then runs, so its error is shown and the run can be started again.
+            ICollection<Func<Task>> tasks = this.ConstructOnboardingTasks() ?? new List<Func<Task>> { this.RunSetupChecksAsync };
 
             foreach (Func<Task> task in tasks)
             {

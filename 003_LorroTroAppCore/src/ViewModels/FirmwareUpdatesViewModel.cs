@@ -45,15 +45,16 @@ namespace LorroTro.App.Core.ViewModels
 				{
 					MessagingService.Snackbar(string.Format(Resources.MessageDeviceUpdated, model.Device.Name));
 					// The finished device stays visible for five seconds after the snackbar before
-					// it is unsubscribed and removed from the list.
+					// it is unsubscribed and removed from the list, on the main thread because the
+					// collection is bound to the view.
 					await Task.Delay(TimeSpan.FromSeconds(5)).ConfigureAwait(false);
 					model.PropertyChanged -= Model_PropertyChanged;
-					Data.Remove(model);
+					InvokeOnMainThread(() => Data.Remove(model));
 					break;
 				}
 				case nameof(model.IsUpdateInProgress):
 				{
-					AddRemoveUpdateAll();
+					InvokeOnMainThread(AddRemoveUpdateAll);
 					break;
 				}
 			}
@@ -98,8 +99,8 @@ namespace LorroTro.App.Core.ViewModels
 			}
 
 			// Runs again after the loop so the "update all" row is also corrected when no device
-			// was added.
-			AddRemoveUpdateAll();
+			// was added; queued on the main thread after the rows added above.
+			InvokeOnMainThread(AddRemoveUpdateAll);
 		}
 
 		public async void UpdateAll()
@@ -121,7 +122,7 @@ namespace LorroTro.App.Core.ViewModels
 
 			MessagingService.ShowLoading(Resources.MessagingStartingUpdates);
 			await Task.WhenAll(tasks).ConfigureAwait(false);
-			AddRemoveUpdateAll();
+			InvokeOnMainThread(AddRemoveUpdateAll);
 			MessagingService.HideLoading();
 
 			// Every task has completed after WhenAll, so reading Result does not block.

@@ -174,9 +174,10 @@ namespace LorroTro.App.Core.ViewModels
             base.OnImageChosen(image);
 
             // Storing the image on the settings lets the settings PropertyChanged refresh Image
-            // through Entity_PropertyChanged.
+            // through Entity_PropertyChanged; a failed save puts the old image back.
+            var oldImage = Entity.Settings.Image;
             Entity.Settings.Image = image;
-            SaveDeviceSettings();
+            SaveDeviceSettings(oldImage);
         }
 
         /// <summary>
@@ -482,11 +483,12 @@ namespace LorroTro.App.Core.ViewModels
         /// <summary>
         /// Performs save asynchronously to prevent ANR.
         /// </summary>
-        private async void SaveDeviceSettings()
+        private async void SaveDeviceSettings(byte[] oldImage)
         {
-            // This is async void, so OnImageChosen returns before the save finishes. Exceptions
-            // from the save are not seen by the caller.
-            await AppClient.Devices.SaveDeviceSettingsAsync(Entity.Settings).ConfigureAwait(false);
+            // This is async void, so OnImageChosen returns before the save finishes. A failure is
+            // shown by AppCore.RunTaskAsync and restores the old image.
+            if (!await AppCore.RunTaskAsync(() => AppClient.Devices.SaveDeviceSettingsAsync(Entity.Settings)).ConfigureAwait(false))
+                Entity.Settings.Image = oldImage;
         }
     }
 }

@@ -171,9 +171,10 @@ namespace LorroTro.App.Core.ViewModels
             base.OnImageChosen(image);
 
             // The image is set on the settings before saving, so the "Image" change notification
-            // refreshes the bound picture at once, even if the save later fails.
+            // refreshes the bound picture at once; a failed save puts the old image back.
+            var oldImage = Entity.Settings.Image;
             Entity.Settings.Image = image;
-            SaveGroupSettings();
+            SaveGroupSettings(oldImage);
         }
         public override void OnSettingsClick()
         {
@@ -415,12 +416,13 @@ namespace LorroTro.App.Core.ViewModels
         }
 
         /// <summary>
-        /// Fire-and-forget: the caller does not wait for the save, and an exception here is not
-        /// seen by OnImageChosen.
+        /// Fire-and-forget: the caller does not wait for the save. A failure is shown by
+        /// AppCore.RunTaskAsync and restores <paramref name="oldImage"/>.
         /// </summary>
-        private async void SaveGroupSettings()
+        private async void SaveGroupSettings(byte[] oldImage)
         {
-            await AppClient.Groups.SaveGroupSettingsAsync(Entity.Settings).ConfigureAwait(false);
+            if (!await AppCore.RunTaskAsync(() => AppClient.Groups.SaveGroupSettingsAsync(Entity.Settings)).ConfigureAwait(false))
+                Entity.Settings.Image = oldImage;
         }
     }
 }

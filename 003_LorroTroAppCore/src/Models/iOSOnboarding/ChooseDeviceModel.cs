@@ -25,9 +25,9 @@ namespace LorroTro.App.Core.Models.iOSOnboarding
          set
          {
             _deviceType = value;
-            // Image is derived from DeviceType too, but only DeviceType and Title are announced
-            // here.
+            // Image and Title are derived from DeviceType, so both are announced with it.
             OnPropertyChanged(nameof(DeviceType));
+            OnPropertyChanged(nameof(Image));
             OnPropertyChanged(nameof(Title));
          }
       }
