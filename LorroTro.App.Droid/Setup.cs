@@ -24,10 +24,10 @@ namespace LorroTro.App.Droid
             base.InitializeFirstChance();
 
             Data.DataCore.RuntimePlatform = Data.Schema.RuntimePlatform.Android;
-            Core.AppCore.LorroTroApiKey = "YOUR_API_KEY";
-            Core.AppCore.LorroTroApiSecret = "YOUR_API_SECRET";
-            Client.ClientCore.LorroTroClientId = "YOUR_CLIENT_ID";
-            Client.ClientCore.LorroTroClientSecret = "YOUR_CLIENT_SECRET";
+            Core.AppCore.LorroTroApiKey = DroidCore.DroidApiKey;
+            Core.AppCore.LorroTroApiSecret = DroidCore.DroidApiSecret;
+            Client.ClientCore.LorroTroClientId = DroidCore.DroidClientId;
+            Client.ClientCore.LorroTroClientSecret = DroidCore.DroidClientSecret;
 
             // Each factory runs lazily on first resolve, and that single instance is then shared
             // by every later consumer.

@@ -15,7 +15,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492896, MenuResourceId = 2131558400)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_add_device_boost, MenuResourceId = Resource.Menu.menu_help)]
     public class AddDeviceBoostActivity : ConfigureBoostActivity<AddDeviceBoostViewModel, DeviceEntity>
     {
     }

@@ -15,7 +15,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492906, MenuResourceId = 2131558401)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_refreshable_list, MenuResourceId = Resource.Menu.menu_save)]
     public class AddGroupActivity : ListActivity<AddGroupViewModel, LinearLayoutManager>
     {
         public override bool OnOptionsItemSelected(IMenuItem item)

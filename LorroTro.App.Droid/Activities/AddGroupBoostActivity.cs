@@ -15,7 +15,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492898, MenuResourceId = 2131558400)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_add_group_boost, MenuResourceId = Resource.Menu.menu_help)]
     public class AddGroupBoostActivity : ConfigureBoostActivity<AddGroupBoostViewModel, GroupEntity>
     {
     }

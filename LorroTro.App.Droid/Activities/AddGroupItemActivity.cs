@@ -18,7 +18,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492906)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_refreshable_list)]
     public class AddGroupItemActivity : ListActivity<AddGroupItemViewModel, LinearLayoutManager>
     {
     }

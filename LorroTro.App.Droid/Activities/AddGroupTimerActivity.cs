@@ -15,7 +15,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492899)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_group_timer)]
     public class AddGroupTimerActivity : ConfigureTimerActivity<AddGroupTimerViewModel>
     {
     }

@@ -15,7 +15,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492901)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_list)]
     public class EditGroupSettingsActivity : ListActivity<EditGroupSettingsViewModel, LinearLayoutManager>
     {
     }

@@ -16,7 +16,7 @@ namespace LorroTro.App.Droid.Activities
     /// </summary>
     [MvxActivityPresentation]
     [Activity(Label = "", WindowSoftInputMode = SoftInput.AdjustResize)]
-    [ActivityLayout(EnableBackButton = true, LayoutResourceId = 2131492899, MenuResourceId = Resource.Menu.EditMenu)]
+    [ActivityLayout(EnableBackButton = true, LayoutResourceId = Resource.Layout.activity_group_timer, MenuResourceId = Resource.Menu.EditMenu)]
     public class EditGroupTimerActivity : ConfigureTimerActivity<EditGroupTimerViewModel>
     {
         public override bool OnOptionsItemSelected(IMenuItem item)

@@ -110,7 +110,7 @@ namespace LorroTro.App.Droid.Activities
             });
 
             // NotificationChannel only exists from API 26.
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
                 return;
 
             var channel = new NotificationChannel("general_messaging",

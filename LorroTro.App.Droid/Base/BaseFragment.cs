@@ -25,8 +25,7 @@ namespace LorroTro.App.Droid.Base
         {
             get
             {
-                var attrs = GetType().GetCustomAttribute<FragmentLayoutAttribute>(true);
-                return attrs;
+                return GetType().GetCustomAttribute<FragmentLayoutAttribute>(true);
             }
         }
 

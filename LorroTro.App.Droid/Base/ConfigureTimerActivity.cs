@@ -67,20 +67,20 @@ namespace LorroTro.App.Droid.Base
         {
             // Screen width converted to dp, used to size the grid. For example, 240 dp gives 5
             // columns and also switches the picker to 24-hour mode.
-            var density = DimensionHelper.PxToDp(Resources.DisplayMetrics.WidthPixels);
+            var widthDp = DimensionHelper.PxToDp(Resources.DisplayMetrics.WidthPixels);
 
             int columns;
 
             // Lower than 220, use 4
-            if (density <= 220)
+            if (widthDp <= 220)
                 columns = 4;
 
             // Lower than 260, use 5
-            else if (density <= 260)
+            else if (widthDp <= 260)
                 columns = 5;
 
             // Lower than 300, use 6
-            else if (density <= 300)
+            else if (widthDp <= 300)
                 columns = 6;
 
             // Anything above that, use 7
@@ -88,7 +88,7 @@ namespace LorroTro.App.Droid.Base
                 columns = 7;
 
             // Check width, getting pretty tight on the buttons
-            if (density < 250)
+            if (widthDp < 250)
                 TimePicker.SetIs24HourView((Java.Lang.Boolean)true);
 
             // Update columns on recycler

@@ -142,9 +142,9 @@ namespace LorroTro.App.Droid.DialogFragments
 
             // Margins are applied after visibility is decided, since the views passed in are the
             // ones above each element.
-            _tvTitle.ApplyDialogMargins(-1, -2, 0, 4, _tvMessage);
-            _lvOptions.ApplyDialogMargins(-1, -2, 16, 0, _tvTitle, _tvMessage);
-            _btnCancel.ApplyDialogMargins(-2, -2, 16, 0, _tvTitle, _tvMessage, _lvOptions);
+            _tvTitle.ApplyDialogMargins(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0, 4, _tvMessage);
+            _lvOptions.ApplyDialogMargins(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 16, 0, _tvTitle, _tvMessage);
+            _btnCancel.ApplyDialogMargins(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 16, 0, _tvTitle, _tvMessage, _lvOptions);
 
             return view;
         }

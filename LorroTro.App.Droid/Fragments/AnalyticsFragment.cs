@@ -36,9 +36,9 @@ namespace LorroTro.App.Droid.Fragments
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
             // Setup Views
-            BottomNavigation = Activity.FindViewById<BottomNavigationView>(Resource.Id.bottomNavigationView);
             // The bottom navigation lives in the activity, so it is looked up on Activity, not on
             // the fragment's own view.
+            BottomNavigation = Activity.FindViewById<BottomNavigationView>(Resource.Id.bottomNavigationView);
             NestedScrollView = view.FindViewById<ElevationNestedScrollView>(Resource.Id.NestedScrollView);
 
             var historicalAnalyticsView = view.FindViewById<MvxRecyclerView>(Resource.Id.HistoricalAnalyticsView);

@@ -102,8 +102,8 @@ namespace LorroTro.App.Droid.Helper
 
         private void TryReturnResult()
         {
-            var connectionInfo = OnboardingService.CurrentSSID;
-            var isConnected = connectionInfo.Equals(_wifiItem.SSID);
+            var currentSsid = OnboardingService.CurrentSSID;
+            var isConnected = currentSsid.Equals(_wifiItem.SSID);
             // While the timer runs, only a successful connection completes. Once it has stopped,
             // the current state is reported either way.
             if (_timeoutTimer.Enabled && !isConnected)

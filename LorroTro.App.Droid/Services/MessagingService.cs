@@ -44,8 +44,7 @@ namespace LorroTro.App.Droid.Services
             if (Context == null)
                 return;
 
-            var context = Context;
-            var activity = context as AppCompatActivity;
+            var activity = Context as AppCompatActivity;
             if (activity == null)
                 return;
 
@@ -62,8 +61,7 @@ namespace LorroTro.App.Droid.Services
             if (Context == null)
                 return;
 
-            var context = Context;
-            var activity = context as AppCompatActivity;
+            var activity = Context as AppCompatActivity;
             if (activity == null)
                 return;
 
@@ -91,8 +89,7 @@ namespace LorroTro.App.Droid.Services
             if (Context == null)
                 return;
 
-            var context = Context;
-            var activity = context as AppCompatActivity;
+            var activity = Context as AppCompatActivity;
             if (activity == null)
                 return;
 
@@ -109,8 +106,7 @@ namespace LorroTro.App.Droid.Services
             if (_loadingDialog != null && _loadingDialog.IsVisible)
                 return;
 
-            var context = Context;
-            var activity = context as AppCompatActivity;
+            var activity = Context as AppCompatActivity;
             if (activity == null)
                 return;
 

@@ -116,7 +116,7 @@ namespace LorroTro.App.Droid.Services
         /// <summary>
         /// 30 s when the SDK level is above O (API 26), otherwise 10 s.
         /// </summary>
-        public TimeSpan ScanInterval => TimeSpan.FromSeconds((int)Android.OS.Build.VERSION.SdkInt > (int)Android.OS.BuildVersionCodes.O ? 30 : 10);
+        public TimeSpan ScanInterval => TimeSpan.FromSeconds(Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.O ? 30 : 10);
 
         public WifiBroadcastReceiver WifiBroadcastReceiver { get; } = new WifiBroadcastReceiver();
 

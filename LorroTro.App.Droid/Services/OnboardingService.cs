@@ -45,7 +45,7 @@ namespace LorroTro.App.Droid.Services
             {
                 // From O onward TelephonyManager reports this. Earlier versions read the global
                 // mobile_data setting, and a missing value counts as enabled.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                     return TelephonyManager.DataEnabled;
 
                 return Settings.Global.GetInt(Android.App.Application.Context.ContentResolver, "mobile_data", 1) == 1;
@@ -68,7 +68,7 @@ namespace LorroTro.App.Droid.Services
         {
             // Below Q (API 29) the legacy WifiConfiguration path is used; from Q onward it uses a
             // network request.
-            if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.Q)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Q)
                 return ConnectToWifiAsync28(wifiItem);
 
             return ConnectToWifiAsync29(wifiItem);

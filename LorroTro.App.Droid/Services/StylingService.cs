@@ -65,7 +65,7 @@ namespace LorroTro.App.Droid.Services
 
         public DarkModeStyle DefaultDarkModeStyle => DoesSupportNativeDarkMode ? DarkModeStyle.Auto : DarkModeStyle.Light;
 
-        public bool DoesSupportNativeDarkMode => (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.P;
+        public bool DoesSupportNativeDarkMode => Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.P;
 
         public static IStyleChanger Activity { get; set; }
 
