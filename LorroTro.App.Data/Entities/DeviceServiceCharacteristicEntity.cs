@@ -105,17 +105,14 @@ namespace LorroTro.App.Data.Entities
 		/// <returns>Boolean</returns>
 		public bool ValueAsBool()
 		{
-			bool result;
 			object valueObject = ValueAsObject();
 
 			// Any result that is not a boxed bool gives false, so false can also mean the stored
 			// type differs.
-			if (valueObject is bool)
-				result = (bool)valueObject;
-			else
-				return false;
+			if (valueObject is bool result)
+				return result;
 
-			return result;
+			return false;
 		}
 
 		/// <summary>
@@ -124,16 +121,13 @@ namespace LorroTro.App.Data.Entities
 		/// <returns>Double</returns>
 		public double ValueAsDouble()
 		{
-			double result;
 			object valueObject = ValueAsObject();
 
 			// Only a boxed double passes. An int result such as 5 is not widened and gives 0.
-			if (valueObject is double)
-				result = (double)valueObject;
-			else
-				return 0f;
+			if (valueObject is double result)
+				return result;
 
-			return result;
+			return 0;
 		}
 
 		/// <summary>
@@ -142,16 +136,13 @@ namespace LorroTro.App.Data.Entities
 		/// <returns>Integer</returns>
 		public int ValueAsInt()
 		{
-			int result;
 			object valueObject = ValueAsObject();
 
 			// Only a boxed int passes. Any other type gives 0.
-			if (valueObject is int)
-				result = (int)valueObject;
-			else
-				return 0;
+			if (valueObject is int result)
+				return result;
 
-			return result;
+			return 0;
 		}
 
 		/// <summary>

@@ -16,13 +16,13 @@ namespace LorroTro.App.Data.Entities
 
 		#region Static
 		/// <summary>
-		/// Must match the initial value of _displayColor below. Change both together.
+		/// Display colour a new device or group starts with.
 		/// </summary>
 		public const Color DefaultDisplayColor = Color.Blue;
 		#endregion
 
 		#region Fields
-		private Schema.Color _displayColor = Schema.Color.Blue;
+		private Color _displayColor = DefaultDisplayColor;
 		private byte[] _image;
 		#endregion
 
@@ -34,7 +34,7 @@ namespace LorroTro.App.Data.Entities
 
 		#region Column
 		[Column("display_color")]
-		public Schema.Color DisplayColor
+		public Color DisplayColor
 		{
 			get => _displayColor;
 			set

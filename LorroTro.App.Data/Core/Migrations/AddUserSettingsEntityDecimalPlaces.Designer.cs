@@ -10,7 +10,7 @@ namespace LorroTro.App.Core.Migrations
 {
     [DbContext(typeof(MainContext))]
     [Migration("20190821111126_AddUserSettingsEntityDecimalPlaces")]
-    public partial class AddUserSettingsEntityDecimalPlaces : global::Microsoft.EntityFrameworkCore.Migrations.Migration
+    public partial class AddUserSettingsEntityDecimalPlaces : Migration
     {
         /// <summary>
         /// Target model after this migration; EF Core compares it with the next model to work out
