@@ -7,7 +7,7 @@ namespace LorroTro.App.Client
     /// </summary>
     public interface IAppClient
     {
-        #region Eigenschaften
+        #region Properties
 
         IDeviceOperations Devices { get; }
 
@@ -25,7 +25,7 @@ namespace LorroTro.App.Client
     /// </summary>
     public interface IBaseAppClient
     {
-        #region Eigenschaften
+        #region Properties
 
         /// <summary>
         /// Operations that update the profile write into this object, so it must be set before they

@@ -134,12 +134,12 @@ namespace LorroTro.App.Client.Operations
             // overlap other users of the store.
             using (await MainContext.LockAsync().ConfigureAwait(false))
             {
-                using (MainContext table = new MainContext())
+                using (MainContext context = new MainContext())
                 {
                     // The signed-in user is added as a new row each time; it is never looked up or
                     // updated first.
-                    await table.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
-                    await table.SaveChangesAsync().ConfigureAwait(false);
+                    await context.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
                 }
             }
         }
@@ -181,10 +181,10 @@ namespace LorroTro.App.Client.Operations
 
             using (await MainContext.LockAsync().ConfigureAwait(false))
             {
-                using (MainContext table = new MainContext())
+                using (MainContext context = new MainContext())
                 {
-                    await table.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
-                    await table.SaveChangesAsync().ConfigureAwait(false);
+                    await context.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
                 }
             }
         }
@@ -224,10 +224,10 @@ namespace LorroTro.App.Client.Operations
 
             using (await MainContext.LockAsync().ConfigureAwait(false))
             {
-                using (MainContext table = new MainContext())
+                using (MainContext context = new MainContext())
                 {
-                    await table.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
-                    await table.SaveChangesAsync().ConfigureAwait(false);
+                    await context.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
                 }
             }
         }
@@ -257,10 +257,10 @@ namespace LorroTro.App.Client.Operations
 
             using (await MainContext.LockAsync().ConfigureAwait(false))
             {
-                using (MainContext table = new MainContext())
+                using (MainContext context = new MainContext())
                 {
-                    await table.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
-                    await table.SaveChangesAsync().ConfigureAwait(false);
+                    await context.Users.AddAsync(AppClient.ActiveUser).ConfigureAwait(false);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
                 }
             }
         }
@@ -275,24 +275,24 @@ namespace LorroTro.App.Client.Operations
             // it resumes on the caller's context.
             using (await MainContext.LockAsync())
             {
-                using (MainContext table = new MainContext())
+                using (MainContext context = new MainContext())
                 {
                     // Every cached user, device and group row is removed, not just the signed-in
                     // user's. These statements run immediately; the SaveChangesAsync below has no
                     // tracked changes to commit.
-                    table.Database.ExecuteSqlRaw("delete from wp_user");
-                    table.Database.ExecuteSqlRaw("delete from wp_user_settings");
+                    context.Database.ExecuteSqlRaw("delete from wp_user");
+                    context.Database.ExecuteSqlRaw("delete from wp_user_settings");
 
-                    table.Database.ExecuteSqlRaw("delete from wp_device");
-                    table.Database.ExecuteSqlRaw("delete from wp_device_service");
-                    table.Database.ExecuteSqlRaw("delete from wp_device_service_characteristic");
-                    table.Database.ExecuteSqlRaw("delete from wp_device_settings");
+                    context.Database.ExecuteSqlRaw("delete from wp_device");
+                    context.Database.ExecuteSqlRaw("delete from wp_device_service");
+                    context.Database.ExecuteSqlRaw("delete from wp_device_service_characteristic");
+                    context.Database.ExecuteSqlRaw("delete from wp_device_settings");
 
-                    table.Database.ExecuteSqlRaw("delete from wp_group");
-                    table.Database.ExecuteSqlRaw("delete from wp_group_item");
-                    table.Database.ExecuteSqlRaw("delete from wp_group_settings");
+                    context.Database.ExecuteSqlRaw("delete from wp_group");
+                    context.Database.ExecuteSqlRaw("delete from wp_group_item");
+                    context.Database.ExecuteSqlRaw("delete from wp_group_settings");
 
-                    await table.SaveChangesAsync().ConfigureAwait(false);
+                    await context.SaveChangesAsync().ConfigureAwait(false);
                 }
             }
 

@@ -125,22 +125,22 @@ namespace LorroTro.App.Client.Operations
         public async Task<DeviceServiceCharacteristicEntity> EditDeviceServiceCharacteristicAsync(System.Guid deviceUuid,
             System.Guid serviceUuid,
             DeviceServiceCharacteristicEntity characteristic,
-            LorroTro.Api.Entities.DeviceServiceCharacteristicEditEntity deviceServicecharacteristicEditEntity)
+            LorroTro.Api.Entities.DeviceServiceCharacteristicEditEntity deviceServiceCharacteristicEditEntity)
         {
             await ApiClient.Devices
                 .EditDeviceServiceCharacteristicAsync(deviceUuid,
                 serviceUuid,
                 characteristic.UUID,
-                deviceServicecharacteristicEditEntity)
+                deviceServiceCharacteristicEditEntity)
                 .ConfigureAwait(false);
 
             // The local name and value come from the requested value, not from a server response,
             // because the edit call's result is not used.
             characteristic.CharacteristicName =
                 DeviceFramework.Characteristic.TypeCodeToName(Extended.DeviceFramework.Characteristic
-                    .TypeCodeFromValue(deviceServicecharacteristicEditEntity.Value));
+                    .TypeCodeFromValue(deviceServiceCharacteristicEditEntity.Value));
             characteristic.Value =
-                DeviceFramework.Characteristic.ValueToRawValue(deviceServicecharacteristicEditEntity.Value);
+                DeviceFramework.Characteristic.ValueToRawValue(deviceServiceCharacteristicEditEntity.Value);
 
             await this.SaveDeviceServiceCharacteristicsAsync(characteristic)
                 .ConfigureAwait(false);
@@ -150,13 +150,13 @@ namespace LorroTro.App.Client.Operations
 
         public async Task<DeviceEntity> GetDeviceAsync(System.Guid deviceUuid)
         {
-            var c = await ApiClient.Devices
+            var device = await ApiClient.Devices
                 .GetDeviceAsync(deviceUuid)
                 .ConfigureAwait(false);
 
             // The server copy is merged into the active user's devices first, so the lookup below
             // finds the merged local entity, including one created just now.
-            this.UpdateLocalDeviceCollection(c);
+            this.UpdateLocalDeviceCollection(device);
 
             var localDevice = AppClient.ActiveUser.Devices.FirstOrDefault(d => d.UUID == deviceUuid);
 
@@ -167,11 +167,10 @@ namespace LorroTro.App.Client.Operations
 
         public async Task<DeviceEntity[]> GetDevicesAsync()
         {
-            var l = await ApiClient.Devices
+            var devices = await ApiClient.Devices
                 .ListDevicesAsync()
                 .ConfigureAwait(false);
 
-            var devices = l;
             // Devices whose Variant matches an entry of the user's blacklist are dropped before
             // syncing. They then count as missing below, so any local copy of them is removed like
             // a device deleted on the server.
@@ -242,11 +241,11 @@ namespace LorroTro.App.Client.Operations
         {
             if (device.Type.Equals("GLASS"))
             {
-                if (device.Variant.Equals("00000001"))
+                if (device.Variant.Equals(Extended.DeviceFramework.DeviceVariant.GlassTwoGang))
                 {
                     return Properties.Resources.ImageLorroTroGlassTwoGang;
                 }
-                else if (device.Variant.Equals("00000002"))
+                else if (device.Variant.Equals(Extended.DeviceFramework.DeviceVariant.GlassThreeGang))
                 {
                     return Properties.Resources.ImageLorroTroGlassThreeGang;
                 }

@@ -17,13 +17,13 @@ namespace LorroTro.App.Client.Operations
         /// <summary>
         /// Adds the item in the cloud, then to the group with its device, service and characteristic.
         /// </summary>
-        public async Task<GroupItemEntity> AddGroupItemAsync(GroupEntity groupUuid, GroupAddItemEntity groupAddItemEntity)
+        public async Task<GroupItemEntity> AddGroupItemAsync(GroupEntity group, GroupAddItemEntity groupAddItemEntity)
         {
-            var i = await ApiClient.Groups.AddGroupItemAsync(groupUuid.UUID, groupAddItemEntity).ConfigureAwait(false);
+            var i = await ApiClient.Groups.AddGroupItemAsync(group.UUID, groupAddItemEntity).ConfigureAwait(false);
 
-            var item = UpdateLocalGroupItem(groupUuid, i.UUID, i.DeviceUUID, i.ServiceUUID, i.CharacteristicUUID);
+            var item = UpdateLocalGroupItem(group, i.UUID, i.DeviceUUID, i.ServiceUUID, i.CharacteristicUUID);
 
-            await SaveGroupsAsync(groupUuid).ConfigureAwait(false);
+            await SaveGroupsAsync(group).ConfigureAwait(false);
 
             return item;
         }

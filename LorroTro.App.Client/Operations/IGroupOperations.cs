@@ -10,10 +10,7 @@ namespace LorroTro.App.Client.Operations
     /// </summary>
     public interface IGroupOperations
     {
-        /// <summary>
-        /// The first parameter is a group entity despite its name.
-        /// </summary>
-        Task<GroupItemEntity> AddGroupItemAsync(GroupEntity groupUuid, GroupAddItemEntity groupAddItemEntity);
+        Task<GroupItemEntity> AddGroupItemAsync(GroupEntity group, GroupAddItemEntity groupAddItemEntity);
         /// <summary>
         /// Switches every item of the group to the given state.
         /// </summary>

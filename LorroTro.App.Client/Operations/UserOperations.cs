@@ -31,20 +31,20 @@ namespace LorroTro.App.Client.Operations
         /// digits and other characters. "Abc12!" scores 36 + 10 + 5 + 10 + 5 = 66. A null password
         /// throws.
         /// </summary>
-        public int CalculatePasswordSecurityScore(string pasword)
+        public int CalculatePasswordSecurityScore(string password)
         {
             var score = 0;
 
             // Length counts up to ten characters, six points each.
-            score += Math.Min(10, pasword.Length) * 6;
+            score += Math.Min(10, password.Length) * 6;
             // Length minus length with the class removed gives the count of that class; at most
             // two count, five points each.
-            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[a-z]", "").Length) * 5;
-            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[A-Z]", "").Length) * 5;
-            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[0-9]", "").Length) * 5;
+            score += Math.Min(2, password.Length - Regex.Replace(password, @"[a-z]", "").Length) * 5;
+            score += Math.Min(2, password.Length - Regex.Replace(password, @"[A-Z]", "").Length) * 5;
+            score += Math.Min(2, password.Length - Regex.Replace(password, @"[0-9]", "").Length) * 5;
             // Counts characters outside letters and digits, including spaces and non-ASCII
             // letters.
-            score += Math.Min(2, pasword.Length - Regex.Replace(pasword, @"[^a-zA-Z0-9]", "").Length) * 5;
+            score += Math.Min(2, password.Length - Regex.Replace(password, @"[^a-zA-Z0-9]", "").Length) * 5;
 
             return score;
         }

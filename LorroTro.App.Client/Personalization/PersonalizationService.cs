@@ -25,8 +25,7 @@ namespace LorroTro.App.Client.Personalization
         {
             // Splits the string into pairs, e.g. "AABBCCDDEEFF" gives "AA:BB:CC:DD:EE:FF". A
             // trailing odd character is dropped, and an empty string gives an empty result.
-            var formatted = String.Join(":", Enumerable.Range(0, macAddress.Length / 2).Select(m => macAddress.Substring(m * 2, 2)));
-            return formatted;
+            return String.Join(":", Enumerable.Range(0, macAddress.Length / 2).Select(m => macAddress.Substring(m * 2, 2)));
         }
 
         /// <summary>
