@@ -32,8 +32,8 @@ namespace LorroTro.DeviceFramework.Collections
             _service = parent;
             // The items are copied into a new list, and each one is reparented to this service.
             _list = new List<Characteristic>(characteristics);
-            foreach (var service in _list)
-                service.Service = parent;
+            foreach (var characteristic in _list)
+                characteristic.Service = parent;
         }
 
         /// <summary>
@@ -81,8 +81,8 @@ namespace LorroTro.DeviceFramework.Collections
         {
             // Parent links are cleared before the list is emptied, while the items can still be
             // enumerated.
-            foreach (var service in _list)
-                service.Service = null;
+            foreach (var characteristic in _list)
+                characteristic.Service = null;
             _list.Clear();
         }
 
