@@ -25,7 +25,7 @@ namespace LorroTro.DeviceSdk.Cloud
                 throw new InvalidOperationException("The device is already onboarded");
 
             // The upper bound is exclusive, so the serial runs from 0 to 0xFFFE.
-            ushort serial = (ushort)new Random().Next(0, 0xFFFF);
+            ushort serial = (ushort)new Random().Next(0, ushort.MaxValue);
 
             var onboarder = device.GetOnboarder();
             try

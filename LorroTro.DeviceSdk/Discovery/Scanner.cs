@@ -71,11 +71,11 @@ namespace LorroTro.DeviceSdk.Discovery
             try
             {
                 CancellationTokenSource cts = new CancellationTokenSource();
-                var ft = ScanAsync(duration, cts.Token);
+                var scanTask = ScanAsync(duration, cts.Token);
                 // If the full scan ends before any device is found, the scan task wins and no
                 // device is available.
-                var wft = await Task.WhenAny(ft, deviceSource.Task);
-                if (wft == ft)
+                var firstTask = await Task.WhenAny(scanTask, deviceSource.Task);
+                if (firstTask == scanTask)
                     throw new Exception("No device could be found");
                 // Stops the remaining scan rounds once a device has been found, so the call
                 // returns early.

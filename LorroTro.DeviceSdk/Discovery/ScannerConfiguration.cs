@@ -15,7 +15,7 @@ namespace LorroTro.DeviceSdk.Discovery
         private IPAddress[] _addresses = new IPAddress[0];
         private IScannerCoder[] _coders = new IScannerCoder[0];
         private IDeviceScanner[] _scanners = new IDeviceScanner[] { new PhoenixScanner() };
-        private PhysicalAddress _addr;
+        private PhysicalAddress _macAddr;
         private Guid? _uuid;
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace LorroTro.DeviceSdk.Discovery
             {
                 // Only one filter may be set; PhoenixScanner also gives the MAC filter priority if
                 // both reach it.
-                if (_addr != null)
+                if (_macAddr != null)
                     throw new InvalidOperationException("Only one filter can be active at one time");
                 _uuid = value;
             }
@@ -39,14 +39,14 @@ namespace LorroTro.DeviceSdk.Discovery
         /// </summary>
         public PhysicalAddress FilterMacAddress
         {
-            get { return _addr; }
+            get { return _macAddr; }
             set
             {
                 // Set this before FilterUUID is assigned, or assignment fails because a UUID is
                 // already present.
                 if (_uuid.HasValue)
                     throw new InvalidOperationException("Only one filter can be active at one time");
-                _addr = value;
+                _macAddr = value;
             }
         }
 

@@ -59,7 +59,6 @@ namespace LorroTro.DeviceSdk.Discovery.Scanners
                     // skipped.
                     if (!(frame is GlassStatusFrame) || ((GlassStatusFrame)frame).Status != GlassStatus.Information)
                         throw new System.IO.InvalidDataException("Expected information status frame but got " + frame.GetType().Name + " instead");
-                    int statusIndex = ((GlassStatusFrame)frame).StatusIndex;
                 }
                 catch (Exception)
                 {
