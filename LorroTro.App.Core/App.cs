@@ -138,11 +138,11 @@ namespace LorroTro.App.Core
             analyticsService.SetUserUUID();
 
             // The dictionary indexers throw if the style or date range has no entry.
-            analyticsService.SetUserProperty("dark_mode", DarkModeStyleDictionaries.Titles[ActiveUser.Settings.DarkModeStyle]);
-            analyticsService.SetUserProperty("decimal_places", ActiveUser.Settings.DecimalPlaces.ToString());
-            analyticsService.SetUserProperty("default_date_range", EnergyDictionaries.Titles[ActiveUser.Settings.DefaultDateRange]);
-            analyticsService.SetUserProperty("energy_tariff", ActiveUser.Settings.EnergyTariff.ToString());
-            analyticsService.SetUserProperty("time_format", ActiveUser.Settings.UseTwentyFourHourView ? "24 Hour" : "12 Hour");
+            analyticsService.SetUserProperty(UserProperty.DarkModeUserProperty, DarkModeStyleDictionaries.Titles[ActiveUser.Settings.DarkModeStyle]);
+            analyticsService.SetUserProperty(UserProperty.DecimalPlacesUserProperty, ActiveUser.Settings.DecimalPlaces.ToString());
+            analyticsService.SetUserProperty(UserProperty.DefaultDateRangeUserProperty, EnergyDictionaries.Titles[ActiveUser.Settings.DefaultDateRange]);
+            analyticsService.SetUserProperty(UserProperty.EnergyTariffUserProperty, ActiveUser.Settings.EnergyTariff.ToString());
+            analyticsService.SetUserProperty(UserProperty.TimeFormatUserProperty, ActiveUser.Settings.UseTwentyFourHourView ? "24 Hour" : "12 Hour");
         }
 
         /// <summary>

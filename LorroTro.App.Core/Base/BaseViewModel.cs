@@ -60,9 +60,9 @@ namespace LorroTro.App.Core.Base
 		public virtual void AddEventHandlers() { }
 		public virtual void RemoveEventHandlers() { }
 		
-		public Task<bool> RunTaskAsync(Func<Task> exceute)
+		public Task<bool> RunTaskAsync(Func<Task> execute)
 		{
-			return AppCore.RunTaskAsync(exceute);
+			return AppCore.RunTaskAsync(execute);
 		}
 		
 		public const string SavedInstanceStateUUID = "saved_instance_state_uuid";
@@ -107,11 +107,11 @@ namespace LorroTro.App.Core.Base
 			if(string.IsNullOrWhiteSpace(savedInstanceUuid))
 				return;
 
-			var state_ = AppCore.SavedInstanceStates.FirstOrDefault(s => s.Key == System.Guid.Parse(savedInstanceUuid));
+			var savedState = AppCore.SavedInstanceStates.FirstOrDefault(s => s.Key == System.Guid.Parse(savedInstanceUuid));
 
-			OnRestoreSavedInstanceState(state_.Value);
+			OnRestoreSavedInstanceState(savedState.Value);
 
-			AppCore.SavedInstanceStates.Remove(state_);
+			AppCore.SavedInstanceStates.Remove(savedState);
 		}
 		
 		// Private Declarations

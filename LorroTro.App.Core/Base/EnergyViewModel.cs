@@ -316,18 +316,18 @@ namespace LorroTro.App.Core.Base
         /// </summary>
         private void CheckSwitchTiles()
         {
-            AnalyticsItemModel triggerItem = TiledData.FirstOrDefault(t => t.GetType() == typeof(AnalyticsSwitchOnCountModel));
+            AnalyticsItemModel switchItem = TiledData.FirstOrDefault(t => t.GetType() == typeof(AnalyticsSwitchOnCountModel));
 
             if (ActiveUser.Devices.Any(d => d.Services.Any(s => s.TypeUUID == Service.Switch)))
             {
-                if (triggerItem == null)
+                if (switchItem == null)
                 {
                     TiledData.Add(new AnalyticsSwitchOnCountModel(Array.Empty<DeviceServiceEntity>()));
                 }
             }
-            else if (triggerItem != null)
+            else if (switchItem != null)
             {
-                TiledData.Remove(triggerItem);
+                TiledData.Remove(switchItem);
             }
         }
     }

@@ -112,7 +112,7 @@ namespace LorroTro.App.Core.Base
         /// The IsDataLoading guard ignores repeated calls until the first page finishes. The
         /// loading hint is shown only if the list is still empty.
         /// </summary>
-        public virtual async void LoadInitalPage()
+        public virtual async void LoadInitialPage()
         {
             if (IsDataLoading)
             {
@@ -186,7 +186,7 @@ namespace LorroTro.App.Core.Base
         {
             base.ViewAppearing();
 
-            LoadInitalPage();
+            LoadInitialPage();
         }
     }
 

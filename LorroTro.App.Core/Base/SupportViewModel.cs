@@ -360,7 +360,7 @@ namespace LorroTro.App.Core.Base
 
             IsDataLoading = true;
             // ConfigureAwait(false) lets IsDataLoading be reset off the UI thread.
-            await AppCore.RunTaskAsync(LoadDataAndUpateAsync).ConfigureAwait(false);
+            await AppCore.RunTaskAsync(LoadDataAndUpdateAsync).ConfigureAwait(false);
             IsDataLoading = false;
         }
 
@@ -369,7 +369,7 @@ namespace LorroTro.App.Core.Base
             return Task.FromResult<SupportOptionsEntity>(null);
         }
 
-        public async Task LoadDataAndUpateAsync()
+        public async Task LoadDataAndUpdateAsync()
         {
             var response = await LoadDataAsync().ConfigureAwait(false);
 

@@ -36,7 +36,7 @@ namespace LorroTro.App.Core.Base
         /// </summary>
         public override async Task LoadInitialPageAsync()
         {
-            var timers = await ScanInitalPageAsync().ConfigureAwait(false);
+            var timers = await ScanInitialPageAsync().ConfigureAwait(false);
 
             Cursor = timers.Cursor;
 
@@ -79,7 +79,7 @@ namespace LorroTro.App.Core.Base
             Entity = parameter.Entity;
         }
 
-        public abstract Task<ScanResult<TimerEntity>> ScanInitalPageAsync();
+        public abstract Task<ScanResult<TimerEntity>> ScanInitialPageAsync();
 
         public abstract Task<ScanResult<TimerEntity>> ScanNextPageAsync();
 

@@ -115,11 +115,11 @@ namespace LorroTro.App.Core.Base
         /// Copies the chooser stream into a byte array before the stream is disposed. OnImageChosen
         /// gets the whole image at once.
         /// </summary>
-        void Camera_ImageChosen(System.IO.Stream obj)
+        void Camera_ImageChosen(System.IO.Stream imageStream)
         {
             using (MemoryStream stream = new MemoryStream())
             {
-                obj.CopyTo(stream);
+                imageStream.CopyTo(stream);
                 OnImageChosen(stream.ToArray());
             }
         }
@@ -299,14 +299,14 @@ namespace LorroTro.App.Core.Base
         {
             uri = uri?.Trim();
             if (string.IsNullOrWhiteSpace(uri) || !SupportedImageFormats.Any(s => uri.EndsWith(s, StringComparison.CurrentCultureIgnoreCase)) ||
-                !System.Uri.TryCreate(uri, UriKind.Absolute, out Uri Uri) || (!(Uri.Scheme == Uri.UriSchemeHttp || Uri.Scheme == Uri.UriSchemeHttps)))
+                !System.Uri.TryCreate(uri, UriKind.Absolute, out Uri parsedUri) || (!(parsedUri.Scheme == Uri.UriSchemeHttp || parsedUri.Scheme == Uri.UriSchemeHttps)))
             {
                 MessagingService.Snackbar(Resources.ErrorInvalidUri);
                 return;
             }
 
             MessagingService.ShowLoading(Resources.MessagingLoadingImage);
-            await AppCore.RunTaskAsync(() => LoadPictureFromUriAsync(Uri)).ConfigureAwait(false);
+            await AppCore.RunTaskAsync(() => LoadPictureFromUriAsync(parsedUri)).ConfigureAwait(false);
             MessagingService.HideLoading();
         }
 
@@ -316,7 +316,7 @@ namespace LorroTro.App.Core.Base
         /// </summary>
         public async Task LoadPictureFromUriAsync(Uri uri)
         {
-            var image = await (AppClient as LorroTro.App.Client.BaseAppClient).PersonalizationService.LoadPictureFromWebAsync(uri).ConfigureAwait(false);
+            var image = await AppClient.PersonalizationService.LoadPictureFromWebAsync(uri).ConfigureAwait(false);
             OnImageChosen(image);
             LogPictureEvent("Picture loaded from web");
         }

@@ -246,10 +246,10 @@ namespace LorroTro.App.Core.Models
             // every reading is zero, Voltage keeps its previous value.
             var filteredVoltages = _voltages.Where(e => e.Value > 0d);
             // Materialized once so Any and Average do not enumerate the query twice.
-            var eitems = filteredVoltages as EnergyItem[] ?? filteredVoltages.ToArray();
-            if (eitems.Any())
+            var positiveVoltages = filteredVoltages.ToArray();
+            if (positiveVoltages.Any())
             {
-                Voltage = Math.Round(eitems.Average(e => e.Value), 0);
+                Voltage = Math.Round(positiveVoltages.Average(e => e.Value), 0);
             }
 
             // Current is rounded to two decimals. Voltage and power are rounded to whole units.

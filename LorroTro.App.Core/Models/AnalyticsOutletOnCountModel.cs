@@ -7,6 +7,7 @@ using LorroTro.App.Core.Interactions;
 using LorroTro.App.Core.Properties;
 using LorroTro.App.Data.Entities;
 using LorroTro.DeviceFramework;
+using DeviceVariant = LorroTro.App.Extended.DeviceFramework.DeviceVariant;
 
 namespace LorroTro.App.Core.Models
 {
@@ -85,8 +86,8 @@ namespace LorroTro.App.Core.Models
 
                     var outlet = device.Name;
 
-                    // The service caption is appended unless Variant is "00000000".
-                    if (device.Variant != "00000000")
+                    // The service caption is appended unless the device has the default variant.
+                    if (device.Variant != DeviceVariant.Default)
                     {
                         outlet += $", {deviceService.Caption}";
                     }

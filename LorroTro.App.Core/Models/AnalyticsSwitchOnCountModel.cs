@@ -6,6 +6,7 @@ using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Interactions;
 using LorroTro.App.Data.Entities;
 using LorroTro.DeviceFramework;
+using DeviceVariant = LorroTro.App.Extended.DeviceFramework.DeviceVariant;
 using Characteristic = LorroTro.DeviceFramework.Characteristic;
 using Service = LorroTro.DeviceFramework.Service;
 using Resources = LorroTro.App.Core.Properties.Resources;
@@ -66,9 +67,9 @@ namespace LorroTro.App.Core.Models
 
                     var line = device.Name;
 
-                    // Only devices whose variant differs from "00000000" get the service caption
+                    // Only devices whose variant differs from the default get the service caption
                     // appended, so such lines read "Name, Caption".
-                    if (device.Variant != "00000000")
+                    if (device.Variant != DeviceVariant.Default)
                     {
                         line += ", " + switchService.Caption;
                     }

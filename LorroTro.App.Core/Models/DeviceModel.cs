@@ -51,9 +51,9 @@ namespace LorroTro.App.Core.Models
                 }
 
                 // A device with no toggleable services reads off.
-                var entity = ToggleableServices.FirstOrDefault()?.Characteristics.FirstOrDefault(c => c.TypeUUID == Characteristic.PowerState);
+                var characteristic = ToggleableServices.FirstOrDefault()?.Characteristics.FirstOrDefault(c => c.TypeUUID == Characteristic.PowerState);
 
-                return entity?.ValueAsBool() == true;
+                return characteristic?.ValueAsBool() == true;
             }
         }
 

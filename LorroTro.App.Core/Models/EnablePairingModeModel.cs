@@ -13,9 +13,9 @@ namespace LorroTro.App.Core.Models
         /// <summary>
         /// Created on first read of the command property and reused after that.
         /// </summary>
-        private IMvxCommand _enablePairingModeClickCommmand;
+        private IMvxCommand _enablePairingModeClickCommand;
 
-        public IMvxCommand EnablePairingModeClickCommand => _enablePairingModeClickCommmand ?? (_enablePairingModeClickCommmand = new MvxAsyncCommand(EnablePairingMode_ClickAsync));
+        public IMvxCommand EnablePairingModeClickCommand => _enablePairingModeClickCommand ?? (_enablePairingModeClickCommand = new MvxAsyncCommand(EnablePairingMode_ClickAsync));
 
         public string EnablePairingModeHint => Resources.MessageConfirmEnablePairingMode;
 

@@ -23,7 +23,7 @@ namespace LorroTro.App.Core.Models
 
         private bool _isUpdateInProgress;
 
-        private int _latestUpdate;
+        private int _latestProgress;
 
         public string ApplyUpdateButtonText
         {
@@ -141,14 +141,14 @@ namespace LorroTro.App.Core.Models
                     // A drop to 0 right after 100 means success. A drop to 0 from any other
                     // non-zero value means failure. For example, 0→40→100→0 completes, and 0→40→0
                     // fails.
-                    if (_latestUpdate == 100 && Device.FirmwareUpdateProgress == 0)
+                    if (_latestProgress == 100 && Device.FirmwareUpdateProgress == 0)
                     {
                         IsUpdateComplete = true;
                         IsUpdateInProgress = false;
 
                         OnPropertyChanged(nameof(ApplyUpdateCommand));
                     }
-                    else if (_latestUpdate > 0 && Device.FirmwareUpdateProgress == 0)
+                    else if (_latestProgress > 0 && Device.FirmwareUpdateProgress == 0)
                     {
                         HasUpdateFailed = true;
                         IsUpdateComplete = false;
@@ -160,7 +160,7 @@ namespace LorroTro.App.Core.Models
                     {
                         // Only this branch records progress, so the last non-zero value survives
                         // the drop to 0.
-                        _latestUpdate = Device.FirmwareUpdateProgress;
+                        _latestProgress = Device.FirmwareUpdateProgress;
 
                         if (Device.FirmwareUpdateProgress > 0)
                         {

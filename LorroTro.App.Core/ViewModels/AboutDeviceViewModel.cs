@@ -1,5 +1,4 @@
 using MvvmCross.ViewModels;
-using LorroTro.App.Client;
 using LorroTro.App.Core.Base;
 using LorroTro.App.Core.Interfaces;
 using LorroTro.App.Core.Models;
@@ -51,7 +50,7 @@ namespace LorroTro.App.Core.ViewModels
                 new AboutItemModel
                 {
                     Title = Resources.TitleMacAddress,
-                    Value = ((BaseAppClient)AppClient).PersonalizationService.FormatMacAddress(Device.MacAddress)
+                    Value = AppClient.PersonalizationService.FormatMacAddress(Device.MacAddress)
                 }
             });
         }

@@ -74,7 +74,7 @@ namespace LorroTro.App.Core.ViewModels
 
             // Reloads the list after the server call so the expired login disappears; the event is
             // logged only after the call returned without throwing.
-            LoadInitalPage();
+            LoadInitialPage();
 
             AnalyticsService.LogEvent("delete", new[]
             {
@@ -122,7 +122,7 @@ namespace LorroTro.App.Core.ViewModels
         /// </summary>
         private void UpdateCollection(IEnumerable<OAuthAccessEntity> activeLogins)
         {
-            var removedServices = Data.Where(d =>
+            var removedLogins = Data.Where(d =>
             {
                 if (!(d.Data is Guid uuid))
                 {
@@ -132,15 +132,15 @@ namespace LorroTro.App.Core.ViewModels
                 return !activeLogins.Any(s => s.UUID == uuid);
             }).ToArray();
 
-            if (removedServices.Length > 0)
+            if (removedLogins.Length > 0)
             {
-                foreach (var model in removedServices)
+                foreach (var model in removedLogins)
                 {
                     Data.Remove(model);
                 }
             }
 
-            foreach (var service in activeLogins)
+            foreach (var login in activeLogins)
             {
                 var model = Data.FirstOrDefault(d =>
                 {
@@ -149,20 +149,20 @@ namespace LorroTro.App.Core.ViewModels
                         return false;
                     }
 
-                    return uuid == service.UUID;
+                    return uuid == login.UUID;
                 });
 
                 if (model == null)
                 {
                     model = new GenericListModel
                     {
-                        Data = service.UUID
+                        Data = login.UUID
                     };
 
                     Data.Add(model);
                 }
 
-                model.Title = service.OAuthApplicationName;
+                model.Title = login.OAuthApplicationName;
                 model.Icon = Icon.Extension;
             }
         }

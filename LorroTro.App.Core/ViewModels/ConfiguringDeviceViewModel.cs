@@ -257,7 +257,7 @@ namespace LorroTro.App.Core.ViewModels
                     this._isWaitingForWifiConnection = false;
 
                     this.MainButtonText = Resources.ActionBack;
-                    this.MainButtonClickCommand = this._backButtonClickAction;
+                    this.MainButtonClickCommand = this._backButtonClickCommand;
 
                     this.OnboardingTitle = Resources.TitleSetupCancelled;
                     this.OnboardingSubtitle = Resources.MessageSetupCancelled;
@@ -411,7 +411,7 @@ namespace LorroTro.App.Core.ViewModels
                     }
 
                     this.MainButtonText = Resources.ActionBack;
-                    this.MainButtonClickCommand = this._backButtonClickAction;
+                    this.MainButtonClickCommand = this._backButtonClickCommand;
 
                     this.OnboardingTitle = Resources.TitleCouldNotAddDevice;
 
@@ -472,7 +472,7 @@ namespace LorroTro.App.Core.ViewModels
             // moves between networks.
             this.NetworkService.NotifyUserForDeviceFound = false;
 
-            this._backButtonClickAction = new MvxCommand(this.BackButton_Click);
+            this._backButtonClickCommand = new MvxCommand(this.BackButton_Click);
             this._beginSetupButtonClickCommand = new MvxCommand(this.BeginSetupButton_Click);
             this._cancelButtonClickCommand = new MvxCommand(this.CancelButton_Click);
             this._finishButtonClickCommand = new MvxCommand(this.FinishButton_Click);
@@ -684,8 +684,8 @@ namespace LorroTro.App.Core.ViewModels
 
                     // If the device doesn't have the correct cloud configuration set we will need to configure it
                     if (string.IsNullOrWhiteSpace(scannedGlassDevice.ServerAddress)
-                        || !scannedGlassDevice.ServerAddress.Equals("203.0.113.2")
-                        || scannedGlassDevice.ServerPort != 50001)
+                        || !scannedGlassDevice.ServerAddress.Equals(OnboardingUtil.GlassCloudIP)
+                        || scannedGlassDevice.ServerPort != OnboardingUtil.GlassCloudPort)
                     {
                         doesNeedConfiguring = true;
                     }
@@ -743,8 +743,8 @@ namespace LorroTro.App.Core.ViewModels
 
             var configuratorConfiguration = new ConfiguratorConfiguration
             {
-                CloudHost = "203.0.113.2",
-                CloudPort = 50001,
+                CloudHost = OnboardingUtil.GlassCloudIP,
+                CloudPort = OnboardingUtil.GlassCloudPort,
             };
 
             var configurator = new Configurator(configuratorConfiguration);
@@ -779,8 +779,8 @@ namespace LorroTro.App.Core.ViewModels
                     scannedGlassDevice = rescannedGlassDevice;
 
                     if (!string.IsNullOrWhiteSpace(scannedGlassDevice.ServerAddress)
-                        && scannedGlassDevice.ServerAddress.Equals("203.0.113.2")
-                        && scannedGlassDevice.ServerPort == 50001)
+                        && scannedGlassDevice.ServerAddress.Equals(OnboardingUtil.GlassCloudIP)
+                        && scannedGlassDevice.ServerPort == OnboardingUtil.GlassCloudPort)
                     {
                         // Device was correctly set
                         return;
@@ -1175,7 +1175,7 @@ namespace LorroTro.App.Core.ViewModels
 
         #region Fields
 
-        private IMvxCommand _backButtonClickAction;
+        private IMvxCommand _backButtonClickCommand;
 
         private IMvxCommand _beginSetupButtonClickCommand;
 

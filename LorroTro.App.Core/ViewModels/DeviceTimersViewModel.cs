@@ -56,7 +56,7 @@ namespace LorroTro.App.Core.ViewModels {
 
 			return Entity.Name;
 		}
-		public override Task<ScanResult<TimerEntity>> ScanInitalPageAsync() {
+		public override Task<ScanResult<TimerEntity>> ScanInitialPageAsync() {
 			return ApiClient.Devices.ScanDeviceTimersAsync(Entity.UUID, AppClient.ItemsPerPage);
 		}
 		/// <summary>

@@ -81,12 +81,12 @@ namespace LorroTro.App.Core.ViewModels {
 		/// The first load is skipped until LoadInitialPageAsync has run at least once. Until then
 		/// the list comes from ActiveUser.Devices in ViewCreated.
 		/// </summary>
-		public override void LoadInitalPage() {
+		public override void LoadInitialPage() {
 			if (_loadCount < 1) {
 				return;
 			}
 
-			base.LoadInitalPage();
+			base.LoadInitialPage();
 		}
 		public override async Task LoadInitialPageAsync() {
 			_loadCount++;

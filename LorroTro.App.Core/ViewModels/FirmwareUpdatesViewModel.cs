@@ -174,14 +174,14 @@ namespace LorroTro.App.Core.ViewModels
 		{
 			// Counts the devices that can still be started; for example, 3 such devices show the
 			// row and 1 removes it.
-			var inProgress = Data.Count(d => d is FirmwareUpdateModel m && !m.IsUpdateInProgress && !m.IsUpdateComplete && !m.HasUpdateFailed);
+			var startableCount = Data.Count(d => d is FirmwareUpdateModel m && !m.IsUpdateInProgress && !m.IsUpdateComplete && !m.HasUpdateFailed);
 
-			if (inProgress > 1 && !Data.Contains(UpdateAllActionModel))
+			if (startableCount > 1 && !Data.Contains(UpdateAllActionModel))
 			{
 				// Index 0 keeps the "update all" row above the device rows.
 				Data.Insert(0, UpdateAllActionModel);
 			}
-			else if (inProgress < 2 && Data.Contains(UpdateAllActionModel))
+			else if (startableCount < 2 && Data.Contains(UpdateAllActionModel))
 			{
 				Data.Remove(UpdateAllActionModel);
 			}

@@ -74,7 +74,7 @@ namespace LorroTro.App.Core.ViewModels
         /// The first page starts with no cursor; later pages pass the Cursor kept by the base class
         /// so scanning resumes where it stopped.
         /// </summary>
-        public override Task<ScanResult<TimerEntity>> ScanInitalPageAsync()
+        public override Task<ScanResult<TimerEntity>> ScanInitialPageAsync()
         {
             return ApiClient.Groups.ScanGroupTimersAsync(Entity.UUID, AppClient.ItemsPerPage);
         }

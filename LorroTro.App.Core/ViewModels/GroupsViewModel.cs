@@ -40,7 +40,7 @@ namespace LorroTro.App.Core.ViewModels
 			NavigationService.Navigate<ViewGroupViewModel, ViewToggleableViewModel<GroupEntity>.NavigationParams>(parameters);
 		}
 
-		public override void LoadInitalPage()
+		public override void LoadInitialPage()
 		{
 			// The app does not require the groups to load at startup since they can be got from the DB
 			if (_loadCount < 1)
@@ -48,12 +48,12 @@ namespace LorroTro.App.Core.ViewModels
 				return;
 			}
 
-			base.LoadInitalPage();
+			base.LoadInitialPage();
 		}
 
 		public override async Task LoadInitialPageAsync()
 		{
-			// Counted here so that LoadInitalPage skips only the first call and lets later reloads
+			// Counted here so that LoadInitialPage skips only the first call and lets later reloads
 			// through.
 			_loadCount++;
 			var groups = await AppClient.Groups.GetGroupsAsync().ConfigureAwait(false);

@@ -348,8 +348,8 @@ namespace LorroTro.App.Core.ViewModels
                 // is sorted; features that already exist keep their positions.
                 if (!Features.Any(f => f.Data is string d && d.Equals(EnergyFeatureID)))
                 {
-                    // The feature gets every metering service, whereas the energy page at 122 is
-                    // built only from the first one.
+                    // The feature gets every metering service, whereas the energy page opened in
+                    // OnFeatureClick is built only from the first one.
                     tempFeatures.Add(new EnergyFeatureModel(Entity.Services.Where(s => s.TypeUUID == DeviceFramework.Service.Metering).ToArray())
                     {
                         Data = EnergyFeatureID,

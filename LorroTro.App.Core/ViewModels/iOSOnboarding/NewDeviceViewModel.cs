@@ -170,7 +170,7 @@ namespace LorroTro.App.Core.ViewModels.iOSOnboarding
                     OkButtonText = Resources.ActionOk,
                     DismissedAction = () =>
                     {
-                        var programatticStartArgs = new ConfiguringDeviceViewModel.NavigationParams
+                        var programmaticStartArgs = new ConfiguringDeviceViewModel.NavigationParams
                         {
                             DeviceWifi = new WifiItem
                             {
@@ -184,7 +184,7 @@ namespace LorroTro.App.Core.ViewModels.iOSOnboarding
                                 SSID = WifiSsidStep.WifiSsid
                             }
                         };
-                        NavigationService.Navigate<ConfiguringDeviceViewModel, ConfiguringDeviceViewModel.NavigationParams>(programatticStartArgs);
+                        NavigationService.Navigate<ConfiguringDeviceViewModel, ConfiguringDeviceViewModel.NavigationParams>(programmaticStartArgs);
                     }
                 };
                 MessagingService.Alert(alertConfig);
@@ -282,7 +282,7 @@ namespace LorroTro.App.Core.ViewModels.iOSOnboarding
         /// </summary>
         private bool IsLorroTroDevice(string ssid)
         {
-            return !string.IsNullOrWhiteSpace(ssid) && (ssid.Equals("wifino1") || ssid.Equals("PTS-WiFi") || DeviceSSID.Home.Match(ssid).Success || DeviceSSID.LaundryLife.Match(ssid).Success || DeviceSSID.Glass.Match(ssid).Success);
+            return !string.IsNullOrWhiteSpace(ssid) && (ssid.Equals(OnboardingUtil.LegacyFirstSSID) || ssid.Equals(OnboardingUtil.LegacySSID) || DeviceSSID.Home.Match(ssid).Success || DeviceSSID.LaundryLife.Match(ssid).Success || DeviceSSID.Glass.Match(ssid).Success);
         }
     }
 }
