@@ -1,4 +1,4 @@
-// Stand-in for the Android phone and MvvmCross's Android layer: 001's Setup, the activity stack and the screens, shown as text.
+// Stand-in for the Android phone and MvvmCross's Android layer: LorroTro.App.Droid's Setup, the activity stack and the screens, shown as text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ namespace LorroTro.ConsoleHost
 {
     /// <summary>
     /// The phone: sets the app up as Setup.InitializeFirstChance does, keeps the stack of shown view
-    /// models (one per activity) and drives their life cycle as MvxActivity and 001's BaseActivity
+    /// models (one per activity) and drives their life cycle as MvxActivity and LorroTro.App.Droid's BaseActivity
     /// and fragments do. Dialogs wait in a queue for the next typed line.
     /// </summary>
     public class Phone : IMvxViewPresenter
@@ -47,7 +47,7 @@ namespace LorroTro.ConsoleHost
         /// <summary>Where the phone writes; tests may point it elsewhere.</summary>
         public static TextWriter Out { get; set; } = Console.Out;
 
-        /// <summary>Tabs of MainViewModel, in the order of 001's bottom navigation.</summary>
+        /// <summary>Tabs of MainViewModel, in the order of LorroTro.App.Droid's bottom navigation.</summary>
         public static readonly string[] Tabs = { "devices", "groups", "analytics" };
 
         /// <summary>Shown view models, the top last.</summary>

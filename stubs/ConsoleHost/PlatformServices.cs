@@ -1,4 +1,4 @@
-// Stand-in for the Android phone's platform services (001's Services): dialogs, analytics, clipboard, styling and the picture chooser at the console.
+// Stand-in for the Android phone's platform services (LorroTro.App.Droid's Services): dialogs, analytics, clipboard, styling and the picture chooser at the console.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the world around the Android phone: its Wi-Fi (001's NetworkService and OnboardingService), the simulated plugs and the cloud's mail.
+// Stand-in for the world around the Android phone: its Wi-Fi (LorroTro.App.Droid's NetworkService and OnboardingService), the simulated plugs and the cloud's mail.
 using System;
 using System.Collections.Generic;
 using System.IO;
